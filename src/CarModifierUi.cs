@@ -1,0 +1,244 @@
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class CarModifierUi : MonoBehaviour
+{
+	public CarItem CarRootItem;
+
+	public Text UnlockAllPrize;
+
+	public MenuPanel _panel;
+
+	private int _currentCarIndex;
+
+	private CarItem[] _carItems;
+
+	private float _testDriveTimer;
+
+	private bool iapSet;
+
+	private void Start()
+	{
+		_currentCarIndex = CarModifier.Instance.CurrentCarId;
+		_carItems = new CarItem[CarModifier.Instance.Cars.Count];
+		// Each car contributes three navigable objects (select, test drive, buy), plus one slot
+		// for the unlock-all button and one for the close action; five cars need 5*3+2 = 17 slots.
+		_panel.Inputs.InObjects = new GameObject[CarModifier.Instance.Cars.Count * 3 + 2];
+		int num = SceneLoader.Instance.CalculateStarCount();
+		// Sticker total is the dev stars of groups 0 and 1 added together; it is compared against
+		// each car's StickerLockValue.
+		int num2 = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
+		int num3 = 0;
+		for (int i = 0; i < CarModifier.Instance.Cars.Count; i++)
+		{
+			Car car = CarModifier.Instance.Cars[i];
+			// The template item is cloned once per car under the same parent and hidden after the
+			// loop, so only the clones stay visible.
+			GameObject obj = Object.Instantiate(CarRootItem.gameObject, CarRootItem.transform.parent);
+			CarItem component = obj.GetComponent<CarItem>();
+			SetMainPart(component, i);
+			component.CarId = i;
+			SetContent(component, car, i, num, num2);
+			_panel.Inputs.InObjects[num3] = component.SelectButton;
+			_panel.Inputs.InObjects[num3 + 1] = component.TestDriveObject;
+			_panel.Inputs.InObjects[num3 + 2] = component.BuyButton;
+			num3 += 3;
+			obj.SetActive(value: true);
+			_carItems[i] = component;
+		}
+		// After the loop num3 equals Cars.Count*3, so these two writes fill the last two slots of
+		// the array.
+		_panel.Inputs.InObjects[num3] = UnlockAllPrize.transform.parent.gameObject;
+		num3++;
+		_panel.Inputs.InObjects[num3] = _panel.Inputs.CloseAction.gameObject;
+		SetSelected(_currentCarIndex);
+		CarRootItem.gameObject.SetActive(value: false);
+		if (_panel.IsActive && CustomInputController.Instance != null && CustomInputController.Instance.GetCurrentMenu() != CustomInputController.InputMenu.CarSelect)
+		{
+			CustomInputController.Instance.SetCurrentButtons(_panel, 0);
+		}
+	}
+
+	/// <summary>
+	/// Locked cars show buy and test drive only when they have no star or sticker requirement; a
+	/// requirement shows its lock badge only while the player's count is below it, e.g. "12/20".
+	/// </summary>
+	private static void SetContent(CarItem ci, Car car, int i, int starbaCount, int stickerCount)
+	{
+		if (car.IsLocked)
+		{
+			// Price text stays empty when no IAP manager exists yet.
+			ci.CarPrize.text = ((!(UnityIAPManager.Instance != null)) ? string.Empty : UnityIAPManager.Instance.GetCarPrize(i));
+			ci.BuyButton.SetActive(car.StarLockValue <= 0 && car.StickerLockValue <= 0);
+			ci.LockedObject.SetActive(value: true);
+			ci.SelectButton.SetActive(value: false);
+			ci.TestDriveObject.SetActive(car.AdUnlockTimer <= 0f && car.StarLockValue <= 0 && car.StickerLockValue <= 0);
+			ci.TestDriveRunningObject.SetActive(car.AdUnlockTimer > 0f);
+			ci.StarLockItem.SetActive(car.StarLockValue > starbaCount);
+			ci.StickerLockItem.SetActive(car.StickerLockValue > stickerCount);
+			if (ci.StarLockItem.activeSelf)
+			{
+				ci.StarLockItem.GetComponentInChildren<UnityEngine.UI.Text>().text = $"{starbaCount}/{car.StarLockValue}";
+			}
+			if (ci.StickerLockItem.activeSelf)
+			{
+				ci.StickerLockItem.GetComponentInChildren<UnityEngine.UI.Text>().text = $"{stickerCount}/{car.StickerLockValue}";
+			}
+			return;
+		}
+		ci.TestDriveObject.SetActive(value: false);
+		ci.TestDriveRunningObject.SetActive(value: false);
+		ci.BuyButton.SetActive(value: false);
+		ci.LockedObject.SetActive(value: false);
+		// An unlocked car still hides its select button while its star requirement exceeds the
+		// current count.
+		ci.SelectButton.SetActive(car.StarLockValue <= starbaCount);
+		ci.StarLockItem.SetActive(value: false);
+		ci.StickerLockItem.SetActive(value: false);
+	}
+
+	private void OnEnable()
+	{
+		UnlockAllPrize.gameObject.SetActive(value: false);
+		Debug.Log((object)"汽车修改界面=1=");
+		// Start fills _carItems; the first enable runs before Start, so nothing is refreshed until
+		// the items exist.
+		if (_carItems == null)
+		{
+			return;
+		}
+		Debug.Log((object)"汽车修改界面=2=");
+		// Setting the timer to 1 makes the next Update pass the greater-than-1 check after any
+		// positive frame time, so timers refresh almost at once.
+		_testDriveTimer = 1f;
+		Debug.Log((object)"汽车修改界面=3=");
+		bool flag = false;
+		Debug.Log((object)"汽车修改界面=4=");
+		int num = SceneLoader.Instance.CalculateStarCount();
+		Debug.Log((object)"汽车修改界面=5=");
+		int num2 = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
+		Debug.Log((object)"汽车修改界面=6=");
+		for (int i = 0; i < CarModifier.Instance.Cars.Count; i++)
+		{
+			Car car = CarModifier.Instance.Cars[i];
+			CarItem ci = _carItems[i];
+			// A requirement of 0 means that lock is not used; a locked car unlocks as soon as
+			// either used requirement is met.
+			if (car.IsLocked && ((car.StarLockValue > 0 && car.StarLockValue <= num) || (car.StickerLockValue > 0 && car.StickerLockValue <= num2)))
+			{
+				CarModifier.Instance.UnlockCar(i);
+			}
+			// Content is set after a possible unlock so the item reflects the new state.
+			SetContent(ci, car, i, num, num2);
+			if (!flag && car.IsLocked)
+			{
+				flag = car.IsLocked;
+			}
+		}
+		Debug.Log((object)"汽车修改界面=7=");
+		SetSelected(_currentCarIndex);
+	}
+
+	private void Update()
+	{
+		// The IAP manager can appear after this panel, so the unlock-all price is polled each
+		// frame until it is set once.
+		if (!iapSet && UnityIAPManager.Instance != null)
+		{
+			UnlockAllPrize.text = UnityIAPManager.Instance.GetUnlockAllPrize();
+			iapSet = true;
+		}
+		// Unscaled time keeps the countdown running while the game is paused.
+		_testDriveTimer += Time.unscaledDeltaTime;
+		if (!(_testDriveTimer > 1f))
+		{
+			return;
+		}
+		_testDriveTimer = 0f;
+		for (int i = 0; i < _carItems.Length; i++)
+		{
+			if (CarModifier.Instance.Cars[i].AdUnlockTimer > 0f)
+			{
+				if (!_carItems[i].TestDriveRunningObject.activeSelf)
+				{
+					_carItems[i].TestDriveRunningObject.SetActive(value: true);
+					_carItems[i].TestDriveObject.SetActive(value: false);
+				}
+				_carItems[i].TestDriveTimerText.text = Utils.FormatMinutesLeft(CarModifier.Instance.Cars[i].AdUnlockTimer);
+			}
+			else if (CarModifier.Instance.Cars[i].AdUnlockTimer < 0f && CarModifier.Instance.Cars[i].IsLocked && (_carItems[i].TestDriveRunningObject.activeSelf || _carItems[i].SelectedObject.activeSelf))
+			{
+				_carItems[i].TestDriveRunningObject.SetActive(value: false);
+				_carItems[i].TestDriveObject.SetActive(value: true);
+				if (_currentCarIndex == i)
+				{
+					// A car whose trial ended cannot stay selected, so selection falls back to car
+					// 0.
+					SetSelected(0);
+				}
+				_carItems[i].SelectButton.SetActive(!CarModifier.Instance.Cars[i].IsLocked);
+				_carItems[i].BuyButton.SetActive(CarModifier.Instance.Cars[i].IsLocked);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Cars on an active trial count as usable: no lock or buy button, and select is offered unless
+	/// already chosen.
+	/// </summary>
+	public void SetSelected(int index)
+	{
+		_currentCarIndex = index;
+		CarModifier.Instance.ChangeCar(index);
+		for (int i = 0; i < _carItems.Length; i++)
+		{
+			if (CarModifier.Instance.Cars[i].AdUnlockTimer > 0f)
+			{
+				_carItems[i].LockedObject.SetActive(value: false);
+				_carItems[i].BuyButton.SetActive(value: false);
+				_carItems[i].SelectButton.SetActive(i != _currentCarIndex);
+			}
+			else
+			{
+				_carItems[i].LockedObject.SetActive(CarModifier.Instance.Cars[i].IsLocked);
+				// Select is offered only when no buy button or lock badge is showing, so
+				// SetContent must run before this to set those flags.
+				_carItems[i].SelectButton.SetActive(!_carItems[i].BuyButton.activeSelf && !_carItems[i].StarLockItem.activeSelf && !_carItems[i].StickerLockItem.activeSelf && i != _currentCarIndex);
+			}
+			_carItems[i].SelectedObject.SetActive(i == _currentCarIndex);
+		}
+	}
+
+	public void ButtonPurhcaseAllCars()
+	{
+		UnityIAPManager.Instance.BuyAllCars();
+		Debug.Log((object)("解锁所有按钮名字==" + EventSystem.current.currentSelectedGameObject.transform.parent.name));
+	}
+
+	public void PurhaseAllCompleted()
+	{
+		AudioController.Instance.Play(AudioTag.AudioTagEffect.LevelUnlock);
+		AudioController.Instance.Play(AudioTag.AudioTagEffect.Selection);
+		OnEnable();
+	}
+
+	public void PurchaseCar(int index)
+	{
+		AudioController.Instance.Play(AudioTag.AudioTagEffect.LevelUnlock);
+	}
+
+	/// <summary>
+	/// Child index i of RootTransform is the model for car i; all other children are hidden.
+	/// </summary>
+	private static void SetMainPart(CarItem car, int index)
+	{
+		int num = 0;
+		foreach (Transform item in car.RootTransform)
+		{
+			item.gameObject.SetActive(num == index);
+			num++;
+		}
+	}
+}
