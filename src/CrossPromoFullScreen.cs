@@ -81,8 +81,7 @@ public class CrossPromoFullScreen : MonoBehaviour {
 
         if (anythingFound == false)
         {
-           OpenBigPromo(sorted[priorityIndex]);
-           GameDataController.Save(sorted[priorityIndex].Priority, "PromoRun");
+           return;
         }
 
         OpenBigPromo(sorted[priorityIndex]);

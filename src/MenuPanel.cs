@@ -64,7 +64,7 @@ public class MenuPanel : MonoBehaviour
                 
             }
     }
-    public virtual void Activate(bool enable)
+    public virtual void Activate(bool enable = true, bool force = false)
     {
         IsActive = enable;
         if (ActiveContent != null)

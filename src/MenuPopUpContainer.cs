@@ -513,6 +513,9 @@ public class MenuPopUpContainer : MonoBehaviour
 
     public void OpenPurchaseChapterPopUp()
     {
+        PurchaseChapterPopup.Open();
+        PurchaseChapterPopup.GetComponent<MenuPanel>().Activate();
+        PopUpCamera.enabled = true;
     }
 
     public void OpenDevGhostPopUp(int trackId, string sceneName)

@@ -63,6 +63,7 @@ public class SceneLoader : MonoBehaviour
 	        {
 	            Main.Instance.CurrentScene = sd.SceneName;
                 Current = sd;
+                Mode = sd.Mode;
 	        }
 	    }
 

@@ -10,5 +10,6 @@ public class StarGateItem : MonoBehaviour {
 	public GameObject GetStarButton;
 
 	public void ButtonGetExtraStar() {
+		UnityAdsIntegration.Instance.ShowStarVideo();
 	}
 }

@@ -24,6 +24,7 @@ public class UnityAdsIntegration : MonoBehaviour
 
     private void Awake()
     {
+        Instance = this;
     }
 
     /// <summary>
@@ -35,6 +36,7 @@ public class UnityAdsIntegration : MonoBehaviour
     }
     void Start()
     {
+        StartCoroutine(InitIronAndroid());
     }
 
     private void OnRewarded(string arg1, int arg2)
@@ -199,6 +201,7 @@ public class UnityAdsIntegration : MonoBehaviour
         IronSourceEvents.onInterstitialAdLoadFailedEvent += InterstitialLoadFailedEvent;
         IronSourceEvents.onInterstitialAdShowSucceededEvent += InterstitialShowSuccessEvent;
         IronSourceEvents.onInterstitialAdShowFailedEvent += InterstitialShowFailEvent;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent += RewardedVideoAdRewardedEvent;
     }
 
     void RewardedVideoAvailabilityChangedEvent(bool available)
