@@ -52,6 +52,7 @@ public class ChallengeOverUi : MonoBehaviour
 
 	public void ShowNow()
 	{
+		_noPopUps = false;
 		Buttons.SetActive(value: false);
 		base.gameObject.SetActive(value: true);
 		Star1.SetActive(value: false);

@@ -433,6 +433,9 @@ public class MenuPopUpContainer : MonoBehaviour
 
     public void OpenGhostShare()
     {
+        GhostSharePopup.Open();
+        GhostSharePopup.GetComponent<MenuPanel>().Activate();
+        PopUpCamera.enabled = true;
     }
 
     public void OpenGhostLoading()

@@ -363,6 +363,14 @@ public class UnityAdsIntegration : MonoBehaviour
             adCounter--;
             if (adCounter <= 0)
             {
+                // Offline no ad can load: the no-internet pop-up (with no-ads) takes the ad's turn
+                // and the restart waits for it.
+                if (Application.internetReachability == NetworkReachability.NotReachable)
+                {
+                    MenuPopUpContainer.Instance.ShowNoInternet();
+                    GameDataController.Save(RemoteSettingLoader.AdCounter,"ISShownCount");
+                    return true;
+                }
                 if (ShowIronInterstitial())
                 {
                     AudioController.Instance.FadeToAdsMusic();

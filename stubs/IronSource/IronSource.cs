@@ -12,7 +12,7 @@ public class IronSource
     {
         public void init(string appKey, params string[] adUnits) { Calls.Add("init"); }
         public void onApplicationPause(bool isPaused) { }
-        public void loadInterstitial() { Calls.Add("loadInterstitial"); IronSourceEvents.Raise(IronSourceEvents.InterstitialReady); }
+        public void loadInterstitial() { Calls.Add("loadInterstitial"); }
         public bool isInterstitialReady() { return true; }
         public bool isInterstitialPlacementCapped(string placementName) { return false; }
         public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position) { Calls.Add("loadBanner"); }
@@ -21,7 +21,7 @@ public class IronSource
         public void showRewardedVideo(string placementName)
         {
             Calls.Add("showRewardedVideo " + placementName);
-            IronSourceEvents.Raise(IronSourceEvents.RewardedVideoAdRewarded, new IronSourcePlacement(placementName));
+            IronSourceEvents.RaiseRewarded(new IronSourcePlacement(placementName));
         }
     }
 }
@@ -81,29 +81,16 @@ public class IronSourceEvents
     public static event Action<IronSourceError> onInterstitialAdShowFailedEvent;
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
 
-    internal static Action InterstitialReady => onInterstitialAdReadyEvent;
-    internal static Action<IronSourcePlacement> RewardedVideoAdRewarded => onRewardedVideoAdRewardedEvent;
-
-    // Handlers of destroyed components (a host reset) are skipped.
-    internal static void Raise(Action ev)
+    // Handlers of destroyed components (after a host reset) are skipped.
+    internal static void RaiseRewarded(IronSourcePlacement placement)
     {
-        foreach (Action h in ev?.GetInvocationList() ?? new Delegate[0])
+        foreach (Action<IronSourcePlacement> h in onRewardedVideoAdRewardedEvent?.GetInvocationList() ?? new Delegate[0])
         {
-            if (Live(h)) h();
+            UnityEngine.Object target = h.Target as UnityEngine.Object;
+            if ((object)target == null || target != null)
+            {
+                h(placement);
+            }
         }
-    }
-
-    internal static void Raise<T>(Action<T> ev, T arg)
-    {
-        foreach (Action<T> h in ev?.GetInvocationList() ?? new Delegate[0])
-        {
-            if (Live(h)) h(arg);
-        }
-    }
-
-    private static bool Live(Delegate h)
-    {
-        UnityEngine.Object o = h.Target as UnityEngine.Object;
-        return (object)o == null || o != null;
     }
 }

@@ -323,6 +323,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (var go in Objects)
+            {
+                go._dead = true;
+                foreach (var c in go._components) c._dead = true;
+            }
             Objects.Clear();
             Destroys.Clear();
             Coroutines.Clear();
