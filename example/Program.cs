@@ -14,11 +14,13 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        Runner.Boot(args.Length > 0 ? args[0] : "data");
+        Runner.Boot(args.Length > 0 ? args[0] : "data", args.Length > 1 ? int.Parse(args[1]) : 0);
         Console.WriteLine("ready: type commands (list, press NAME, key UpArrow down, wait 1, show NAME, quit)");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
+            // A piped script is echoed, so the output reads as a session.
+            if (Console.IsInputRedirected) Console.WriteLine("> " + line);
             Console.Write(Runner.Command(line));
             if (line.Trim() == "quit") break;
         }
@@ -48,7 +50,8 @@ public static class Runner
     static PointerEventData _pointer;
     static readonly Dictionary<string, int> Seen = new Dictionary<string, int>();
 
-    public static void Boot(string dataFolder)
+    /// <summary>Starts the player on a scene (0, the splash, as a build does; a track index as the editor's play button).</summary>
+    public static void Boot(string dataFolder, int scene = 0)
     {
         Host.Reset();
         _errors = 0;
@@ -59,7 +62,7 @@ public static class Runner
         Listener.Calls.Clear();
         Scenes.Register();
         foreach (var l in Lists()) Seen[l.Key] = l.Value.Count;
-        Host.Start(0);
+        Host.Start(scene);
         Run(30);
     }
 
@@ -73,9 +76,13 @@ public static class Runner
         {
             if (a.Length > 0) Do(a);
         }
-        catch (Exception e)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
         {
             Say("bad command: " + e.Message);
+        }
+        catch (Exception e)
+        {
+            Host.Errors.Add(e);
         }
         string logged = log.ToString();
         foreach (var e in Host.Errors.Skip(_errors)) Say("error: " + e.GetType().Name + ": " + e.Message + " at " + Where(e));
@@ -92,11 +99,11 @@ public static class Runner
             case "press": Press(arg, a.Length > 2 ? int.Parse(a[2]) : 1); break;
             case "key": Host.SetKey(Enum.Parse<KeyCode>(arg), on); Run(1); break;
             case "button": Host.SetButton(arg, on); Run(1); break;
-            case "axis": Host.SetAxis(arg, float.Parse(a[2])); Run(1); break;
+            case "axis": Host.SetAxis(arg, F(a[2])); Run(1); break;
             case "mouse": Host.SetMouseButton(int.Parse(arg), on); Run(1); break;
-            case "drag": Drag(new Vector2(float.Parse(arg), float.Parse(a[2]))); break;
+            case "drag": Drag(new Vector2(F(arg), F(a[2]))); break;
             case "release": Stick()?.OnPointerUp(_pointer); _pointer = null; Run(1); break;
-            case "wait": Run((int)Math.Round(float.Parse(arg) / Dt)); break;
+            case "wait": Run((int)Math.Round(F(arg) / Dt)); break;
             case "show": Show(arg, a.Length > 2 ? int.Parse(a[2]) : 1); break;
             case "list": Say(string.Join(" ", Buttons().Select(b => b.label))); break;
             case "send": Host.SendMessage(arg, a[2], a.Length > 3 ? a[3] : ""); Run(1); break;
@@ -105,14 +112,16 @@ public static class Runner
             case "quit": Host.ApplicationQuit(); Say("bye"); break;
             case "gizmos": Gizmos.Drawn.Clear(); Host.DrawGizmos(Find(arg, 1, true)); Say(string.Join("\n", Gizmos.Drawn)); break;
             case "editor": Editor(Find(arg, 1, true), a[2]); break;
-            case "hit": Hit(Find(arg, 1, false), float.Parse(a[2])); break;
+            case "hit": Hit(Find(arg, 1, false), F(a[2])); break;
             case "log": Host.Log = on ? new StringWriter() : null; break;
             case "events": Events(); break;
-            default: Say("commands: press NAME [N], key KEY down|up, button NAME down|up, axis NAME V, mouse N down|up, drag X Y, release, wait S, show NAME [N], list, send OBJ METHOD ARG, net on|off, pause on|off, gizmos NAME, editor NAME METHOD, hit NAME SPEED, log on|off, events, quit"); break;
+            default: Say("commands: press NAME [N], key KEY down|up, button NAME down|up, axis NAME V, mouse N down|up, drag X Y (stick, pixels from its centre), release, wait S, show NAME [N], list, send OBJ METHOD ARG, net on|off, pause on|off, gizmos NAME, editor NAME METHOD, hit NAME SPEED, log on|off, events, quit"); break;
         }
     }
 
     static void Say(string s) => _out.Append(s).Append('\n');
+
+    static float F(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
     static void Run(int frames)
     {
@@ -188,13 +197,14 @@ public static class Runner
         Run(1);
     }
 
+    /// <summary>Active state, then the texts below the object and, in brackets, its active marker objects (stars, locks, ticks).</summary>
     static void Show(string name, int n)
     {
         var go = Find(name, n, true);
-        var texts = go.GetComponentsInChildren<Component>()
-            .Select(c => c is Text t ? (c.name, t.text) : c is TextMesh m ? (c.name, m.text) : (null, null))
-            .Where(p => p.Item1 != null).Select(p => p.Item1 + "=" + p.Item2);
-        Say($"{name}: {(go.activeInHierarchy ? "on" : go.activeSelf ? "hidden by parent" : "off")} {string.Join(" | ", texts)}".TrimEnd());
+        var parts = go.GetComponentsInChildren<Transform>().Select(t =>
+            t.GetComponent<Text>() is Text x ? t.name + "=" + x.text : t.GetComponent<TextMesh>() is TextMesh m ? t.name + "=" + m.text
+            : t == go.transform || t.GetComponentsInChildren<Component>(true).Length > 1 ? null : "[" + t.name + "]").Where(p => p != null);
+        Say($"{name}: {(go.activeInHierarchy ? "on" : go.activeSelf ? "hidden by parent" : "off")} at {go.transform.position} {string.Join(" | ", parts)}".TrimEnd());
     }
 
     static void Hit(GameObject other, float speed)
@@ -210,17 +220,19 @@ public static class Runner
         Say("car hit: " + car.GotHit);
     }
 
-    /// <summary>An editor step: calls a public method on the object's component that has it, then shows the fields and boxes.</summary>
+    /// <summary>An editor step: calls a public method on the object's component that has it, then shows its fields and the boxes it made.</summary>
     static void Editor(GameObject go, string method)
     {
         foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).Where(x => x.gameObject == go))
         {
             var m = c.GetType().GetMethod(method, Type.EmptyTypes);
             if (m == null) continue;
+            var before = go.GetComponentsInChildren<BoxCollider>(true);
             m.Invoke(c, null);
-            Say(string.Join(" ", c.GetType().GetFields().Where(f => f.DeclaringType == c.GetType() && f.FieldType.IsPrimitive).Select(f => f.Name + "=" + f.GetValue(c))));
-            foreach (var box in go.GetComponentsInChildren<BoxCollider>(true))
-                Say($"{box.name}: box center {box.center} size {box.size}");
+            Say(string.Join(" ", c.GetType().GetFields().Where(f => !f.IsStatic && f.DeclaringType == c.GetType() && f.FieldType.IsPrimitive).Select(f => f.Name + "=" + f.GetValue(c))));
+            foreach (var box in go.GetComponentsInChildren<BoxCollider>(true).Except(before))
+                Say($"{box.name}: new box center {box.center} size {box.size}");
+            if (before.Any(b => b == null)) Say($"{before.Count(b => b == null)} boxes removed");
             return;
         }
         Say("no " + method + " on " + go.name);
@@ -230,7 +242,7 @@ public static class Runner
     {
         { "analytics", Analytics.Events }, { "unity ads", Advertisement.Shown }, { "ironsource", IronSource.Calls },
         { "haptics", TapticPlugin.TapticManager.Calls }, { "android", AndroidJavaObject.Calls }, { "urls", Host.OpenedUrls },
-        { "store", AppStore.Requests },
+        { "store", AppStore.Requests }, { "game services", SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.Shown },
     };
 
     /// <summary>What the stand-ins recorded since the last call.</summary>

@@ -18,13 +18,13 @@ public static class Scenes
     /// <summary>Scene, shown name, chapter, length, targets (seconds), coins.</summary>
     public static readonly (string Name, string Visible, int Group, float Length, float T1, float T2, float T3, int Coins)[] Tracks =
     {
-        ("Track01", "Welcome!", 0, 20, 9, 8, 7, 0),
-        ("Track02", "Collect", 0, 20, 9, 8, 7, 3),
-        ("Track03", "Best Curve", 0, 24, 11, 10, 9, 0),
-        ("Track04", "Twirls", 0, 20, 9, 8, 7, 0),
-        ("Track05", "Snow", 1, 24, 11, 10, 9, 0),
-        ("Track06", "Ice", 1, 28, 12, 11, 10, 0),
-        ("Track07", "Champion", 2, 28, 12, 11, 10, 0),
+        ("Track01", "Welcome!", 0, 20, 7.5f, 6.5f, 5.5f, 0),
+        ("Track02", "Collect", 0, 20, 6, 5, 4.2f, 3),
+        ("Track03", "Best Curve", 0, 24, 9, 8, 6.8f, 0),
+        ("Track04", "Twirls", 0, 20, 7.5f, 6.5f, 5.5f, 0),
+        ("Track05", "Snow", 1, 24, 9, 8, 6.8f, 0),
+        ("Track06", "Ice", 1, 28, 10, 9, 7.8f, 0),
+        ("Track07", "Champion", 2, 28, 10, 9, 7.8f, 0),
     };
 
     static readonly string[] CarNames = { "Rally", "Buggy", "Truck", "Coupe", "Van" };
@@ -271,24 +271,23 @@ public static class Scenes
 
         var ach = Panel("AchievementsPanel", t, out c);
         mc.achievementsPanel = ach.GetComponent<Animator>();
-        back = Btn("Back", c, mc, m => m.ButtonMenu());
-        var list = Ui("AchievementList", c);
-        list.AddComponent<MenuPanel>().IsActive = true;
-        var sl = list.AddComponent<MenuAchievementScrollList>();
-        sl.Scroller = list.AddComponent<ScrollRect>();
-        var mai = Add<MenuAchievementItem>("AchievementItem", Ui("Items", list.transform).transform);
+        var achTop = Ui("Top", c).AddComponent<MenuPanel>();
+        back = Btn("Back", achTop.transform, mc, m => m.ButtonMenu());
+        var sl = ach.gameObject.AddComponent<MenuAchievementScrollList>();
+        sl.Scroller = ach.gameObject.AddComponent<ScrollRect>();
+        var mai = Add<MenuAchievementItem>("AchievementItem", Ui("Items", ach.transform).transform);
         var it = mai.transform;
         mai.TrackNumber = Txt("Number", it);
         mai.HeaderText = Txt("Description", it);
-        mai.MultiplierText = Txt("Goal", it);
+        mai.MultiplierText = Txt("Multiplier", it);
         mai.FillText = Txt("Progress", it);
         mai.LockObject = Ui("Locked", it);
         mai.UnlockedObject = Ui("Unlocked", it);
         sl.MenuItem = mai;
-        sl._topPanel = ach;
-        sl.GcButton = Btn("GCButton", c, sl, s => s.ButtonOpenAchievements()).gameObject;
-        Inputs(ach, back, back, sl.GcButton.transform);
-        Inputs(list.transform, back);
+        sl._topPanel = achTop;
+        sl.GcButton = Btn("GCButton", achTop.transform, sl, s => s.ButtonOpenAchievements()).gameObject;
+        Inputs(achTop, back, back, sl.GcButton.transform);
+        ach.Inputs.CloseAction = back;
 
         var groups = Panel("GroupPanel", t, out c);
         mc.groupPanel = groups.GetComponent<Animator>();
@@ -302,34 +301,32 @@ public static class Scenes
         return mc;
     }
 
+    /// <summary>A chapter's track list: the list (on the panel) stays active, off screen, so its items exist at MainController.Start.</summary>
     static Animator TrackPanel(string name, MainController mc, out MenuTrackScrollList sl)
     {
         var panel = Panel(name, mc.transform, out var c);
         var top = Ui("Top", c).AddComponent<MenuPanel>();
         var back = Btn("Back", top.transform, mc, m => m.ButtonMenu());
         top.Inputs = In(back, InMenu.Yes, back);
-        var tracks = Ui("Tracks", c);
-        var tp = tracks.AddComponent<MenuPanel>();
-        tp.IsActive = true;
-        tp.Inputs = In(back, InMenu.Yes);
-        var lb = Ui("LeaderboardRow", c).AddComponent<MenuPanel>();
+        panel.Inputs.CloseAction = back;
+        var lb = Ui("LeaderboardRow", panel.transform).AddComponent<MenuPanel>();
         lb.Inputs = In(back, InMenu.Yes);
-        sl = tracks.AddComponent<MenuTrackScrollList>();
-        sl.Scroller = tracks.AddComponent<ScrollRect>();
-        sl._panel = tp;
+        sl = panel.gameObject.AddComponent<MenuTrackScrollList>();
+        sl.Scroller = panel.gameObject.AddComponent<ScrollRect>();
+        sl._panel = panel;
         sl._topPanel = top;
         sl._leaderBoardPanel = lb;
         sl.StarCountText = Txt("Stars", top.transform);
-        var hint = Ui("NextCar", top.transform);
+        var hint = Ui("NextCar", panel.transform);
         sl.NextCarInCounterText = Txt("NextCarStars", hint.transform);
         CarView("NextCarModel", hint.transform, false);
         sl.GameCenterObject = Btn("Leaderboards", top.transform, sl, s => s.ButtonOpenLeaderboards()).gameObject;
-        var fx = Add<NewStarEffect>("StarEffect", c);
+        var fx = Add<NewStarEffect>("StarEffect", panel.transform);
         fx.LevelUnlockEffect = Add<Animator>("StarBurst", fx.transform, false);
         fx.LevelUnlockAnimation = Clip("NewStar");
         sl.StarEffect = fx;
 
-        var item = Add<MenuTrackItem>("TrackItem", Ui("Items", tracks.transform).transform);
+        var item = Add<MenuTrackItem>("TrackItem", Ui("Items", panel.transform).transform);
         var t = item.transform;
         item.TrackNumber = Txt("Number", Ui("NumberBadge", t).transform);
         item.TrackName = Txt("Name", t);
@@ -347,10 +344,12 @@ public static class Scenes
         item.RankintText = Txt("Rank", item.LeaderboardObject.transform);
         Btn("Scores", item.LeaderboardObject.transform, item, i => i.ButtonOpenGameCenter());
         item.CollectableTrackObject = Ui("CollectMark", t);
-        item.DevGhostObject = Ui("DevBeaten", t);
+        item.DevGhostObject = Ui("DevBeaten", t, false);
         item.LevelUnlockEffect = Add<Animator>("UnlockEffect", t, false);
         item.LevelUnlockAnimation = Clip("Unlock");
         sl.MenuItem = item;
+        // Saved off: the panel is off screen until ControllerBase.EnablePanel.
+        foreach (var b in item.GetComponentsInChildren<Button>(true)) b.interactable = false;
         return panel.GetComponent<Animator>();
     }
 
@@ -613,7 +612,7 @@ public static class Scenes
         }
         if (d.Name == "Track03")
         {
-            Trigger(Obj("Tutorial", root, 0, 0.2f, 3), 12, 0.5f).gameObject.AddComponent<TutorialTrigger>().TutorialId = 0;
+            Trigger(Obj("TutorialZone", root, 0, 0.2f, 3), 12, 0.5f).gameObject.AddComponent<TutorialTrigger>().TutorialId = 0;
             var boost = Obj("Boost", root, 0, 0.2f, 6, "Boost");
             Trigger(boost, 4, 1);
             var sp = boost.AddComponent<SpeedTrigger>();
@@ -625,8 +624,8 @@ public static class Scenes
         if (d.Name == "Track01") Tools(root);
         if (d.Name == "Track04")
         {
-            var probe = Obj("FaceProbe", root, 0, 2, 0);
-            probe.AddComponent<HighlightNearestFace>();
+            Obj("FaceProbe", root, 0, 2, 0).AddComponent<HighlightNearestFace>();
+            Trigger(Obj("RespawnZone", root, -3.5f, 0.2f, 10, "RespawnZone"), 3, 8);
         }
     }
 

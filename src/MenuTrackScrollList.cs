@@ -489,7 +489,7 @@ public class MenuTrackScrollList : MonoBehaviour
 			// The chosen track is saved under its group's key, so it is selected again when the
 			// menu comes back.
 			GameDataController.Save(_lastLevel, _group == 0 ? "LastOpened" : _group == 1 ? "LastOpened1" : "LastOpened2");
-			CustomAnalytics.Instance.CustomEvent(string.Format("{0}_start", _items[id].TrackName), null);
+			CustomAnalytics.Instance.CustomEvent(string.Format("{0}_start", _items[id].TrackName.text), null);
             _mainMenuController.StartTrack(id);
         }
     }

@@ -50,6 +50,8 @@ public class UIController : ControllerBase
         // A ghost raced on this level is not raced on the next one.
         GhostNetwork.Instance.ClearGhost();
         GameModeController.Instance.DevModeEnabled = false;
+        // The level being left stops at once; its root is destroyed at the end of the frame.
+        if (TrackController.Instance != null) TrackController.Instance.Root.gameObject.SetActive(false);
     }
 
     private void Update()
@@ -222,9 +224,9 @@ public class UIController : ControllerBase
         }
 
         Time.timeScale = 1f;
+        SceneLoader.Instance.LoadLevel(next.SceneName);
         // Hidden so that Main.StartLevel shows it again, which starts the next level.
         Main.Instance.HideMenu(MenuType.Ingame);
-        SceneLoader.Instance.LoadLevel(next.SceneName);
     }
 
     public void ButtonMenu()

@@ -24,7 +24,7 @@ namespace SmartLocalization
 
         public event ChangeLanguageEventHandler OnChangeLanguage;
 
-        // Created on first access, kept across scene loads.
+        // Created on first access with the first listed language loaded, kept across scene loads.
         public static LanguageManager Instance
         {
             get
@@ -34,6 +34,7 @@ namespace SmartLocalization
                     var go = new GameObject("LanguageManager");
                     DontDestroyOnLoad(go);
                     _instance = go.AddComponent<LanguageManager>();
+                    _instance.ChangeLanguage(_instance.GetSupportedLanguages()[0]);
                 }
                 return _instance;
             }

@@ -183,9 +183,8 @@ namespace UnityEngine
             finally { Building = outer; }
             s.Loaded = true;
             if (!additive) Active = s;
-            foreach (var go in Objects.ToArray())
-                if (go.transform.root.gameObject._scene == s)
-                    foreach (var c in go._components.ToArray()) Sync(c);
+            foreach (var go in Objects.FindAll(o => o.transform.root.gameObject._scene == s))
+                foreach (var c in go._components.ToArray()) Sync(c);
         }
 
         internal static void ProcessLoads()
