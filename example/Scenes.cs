@@ -301,7 +301,7 @@ public static class Scenes
         return mc;
     }
 
-    /// <summary>A chapter's track list: the list (on the panel) stays active, off screen, so its items exist at MainController.Start.</summary>
+    /// <summary>A chapter's track list, on the panel's content: opening the chapter enables it, which shows the saved progress.</summary>
     static Animator TrackPanel(string name, MainController mc, out MenuTrackScrollList sl)
     {
         var panel = Panel(name, mc.transform, out var c);
@@ -311,7 +311,7 @@ public static class Scenes
         panel.Inputs.CloseAction = back;
         var lb = Ui("LeaderboardRow", panel.transform).AddComponent<MenuPanel>();
         lb.Inputs = In(back, InMenu.Yes);
-        sl = panel.gameObject.AddComponent<MenuTrackScrollList>();
+        sl = c.gameObject.AddComponent<MenuTrackScrollList>();
         sl.Scroller = panel.gameObject.AddComponent<ScrollRect>();
         sl._panel = panel;
         sl._topPanel = top;

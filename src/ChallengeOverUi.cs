@@ -53,6 +53,7 @@ public class ChallengeOverUi : MonoBehaviour
 	public void ShowNow()
 	{
 		_noPopUps = false;
+		_challengePopUpOnce = false;
 		Buttons.SetActive(value: false);
 		base.gameObject.SetActive(value: true);
 		Star1.SetActive(value: false);
@@ -163,7 +164,7 @@ public class ChallengeOverUi : MonoBehaviour
 		// time was already updated with this lap.
 		_newRecord = num == num2;
 		// The ghost was beaten when this lap is shorter than the ghost time; _challengePopUpOnce
-		// keeps it to one popup per instance.
+		// keeps it to one popup per race over.
 		_beatenpopupShow = !_challengePopUpOnce && GhostNetwork.Instance != null && GhostNetwork.Instance.GhostTime > 0f && TrackController.Instance.LapTime - GhostNetwork.Instance.GhostTime < 0f;
 		_showGhostShareButton = flag && !SceneLoader.Instance.Current.SceneName.Equals("Track8") && RemoteSettingLoader.GhostShareEnabled && Application.internetReachability != NetworkReachability.NotReachable && _gotStarsCount > 0;
 		if (SceneLoader.Instance.Current != null)
