@@ -288,6 +288,8 @@ public static class Scenes
         sl.GcButton = Btn("GCButton", achTop.transform, sl, s => s.ButtonOpenAchievements()).gameObject;
         Inputs(achTop, back, back, sl.GcButton.transform);
         ach.Inputs.CloseAction = back;
+        // Saved inactive: opening it activates it, and its OnEnable builds the list.
+        ach.gameObject.SetActive(false);
 
         var groups = Panel("GroupPanel", t, out c);
         mc.groupPanel = groups.GetComponent<Animator>();
@@ -640,7 +642,7 @@ public static class Scenes
     /// <summary>The player's car, with every part CarController reads.</summary>
     static CarController Car(Transform root, WaypointCircuit circuit)
     {
-        var go = Obj("Car", root, 0, 0.2f, 0, "Car", CarLayer);
+        var go = Obj("Car", root, 0, 0.195f, 0, "Car", CarLayer);
         var rb = go.AddComponent<Rigidbody>();
         rb.mass = 6;
         go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.2f, 0.5f);
@@ -664,7 +666,7 @@ public static class Scenes
         for (int i = 0; i < 4; i++)
         {
             float x = i % 2 == 0 ? -0.1f : 0.1f, z = i < 2 ? 0.15f : -0.15f;
-            car.RayCastWheels[i] = Obj("Ray" + w[i], t, x, -0.09f, z);
+            car.RayCastWheels[i] = Obj("Ray" + w[i], t, x, -0.085f, z);
             car.Wheel_X_Rotate[i] = Obj("Wheel" + w[i], t, x, -0.09f, z);
             car.Wheel_Z_Rotate[i] = Obj("Tyre" + w[i], car.Wheel_X_Rotate[i].transform, 0, 0, 0);
         }

@@ -696,6 +696,7 @@ public class CarController : MonoBehaviour
 						Wheel_X_Rotate_Transforms[i].localPosition = localPosition;
 
 						var trailType = hit.collider.CompareTag("Asphalt") ? CarTrails.TrailType.Asphalt : hit.collider.CompareTag("Grass") ? CarTrails.TrailType.Grass : hit.collider.CompareTag("Snow") ? CarTrails.TrailType.Snow : hit.collider.CompareTag("Sand") ? CarTrails.TrailType.Sand : CarTrails.TrailType.Asphalt;
+						if (i == 2) GetComponentInChildren<CarTrails>()?.ShowTrails(_skidTimer > 0.15f, trailType);
 
 						if (Input_Acceleration > 0f)
 						{

@@ -27,11 +27,13 @@ public class Main : MonoBehaviour
     }
 
     /// <summary>
-    /// A track scene started on its own (ContentLoader loaded this scene on top of it) is
-    /// SceneLoader's Current after its Start: that level starts at once.
+    /// The no-ads pop-up, open as the menu loads, closes by itself shortly after. A track scene
+    /// started on its own (ContentLoader loaded this scene on top of it) is SceneLoader's Current
+    /// after its Start: that level starts at once.
     /// </summary>
     private IEnumerator Start()
     {
+        MenuPopUpContainer.Instance.ShowNoAdsFast();
         yield return null;
         if (SceneLoader.Instance.Current != null) StartLevel();
     }
@@ -56,6 +58,7 @@ public class Main : MonoBehaviour
         {
             HideMenu(MenuType.Ingame);
             InMenu = true;
+            AudioController.Instance.SwitchMusics(true);
         }
         foreach (ControllerBase menu in _menus)
             if (menu.Type == type) menu.gameObject.SetActive(true);

@@ -1,4 +1,4 @@
-// Stand-in for the TapticPlugin haptics plug-in (TapticPlugin.TapticManager): no haptic device here; the calls are recorded.
+// Stand-in for the TapticPlugin haptics plug-in (TapticPlugin.TapticManager): reports a haptic device; the calls are recorded.
 using System.Collections.Generic;
 
 namespace TapticPlugin
@@ -23,7 +23,7 @@ namespace TapticPlugin
 
         public static bool IsSupport()
         {
-            return false;
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): every placement is ready and every view finishes, answered on the next frame as after a real view; shown placements are recorded in Advertisement.Shown.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): every placement is ready (unless a test sets NoFill) and every view finishes, answered on the next frame as after a real view; shown placements are recorded in Advertisement.Shown.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,9 +9,12 @@ namespace UnityEngine.Advertisements
     {
         public static readonly List<string> Shown = new List<string>();
 
+        // Set only by tests: no ad to fill (nothing is ready).
+        public static bool NoFill { get; set; }
+
         public static bool IsReady(string placementId)
         {
-            return true;
+            return !NoFill;
         }
 
         public static void Show(string placementId, ShowOptions options)

@@ -23,8 +23,12 @@ namespace UnityEngine
         public static void RegisterScene(int buildIndex, string name, Action build) =>
             Engine.Registered.Add(new SceneData { Index = buildIndex, Name = name, Build = build });
 
-        public static void Start(int buildIndex) =>
+        // A load the first scene asks for in Awake is done before the first frame's Start, as in the player.
+        public static void Start(int buildIndex)
+        {
             Engine.LoadNow(Engine.Registered.Find(s => s.Index == buildIndex), false);
+            Engine.ProcessLoads();
+        }
 
         public static GameObject CreateAsset(string name)
         {

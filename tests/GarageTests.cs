@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+using static ServicesTests;
+
+/// <summary>The garage: locks, selection, test drives running out, the car in menus and in the level.</summary>
+public class GarageTests
+{
+    const string TestDrive = "send CarTrial RewardVideoCompleted 1";
+
+    /// <summary>Runs a test with test drives of the given length (a remote setting; 600 s by default).</summary>
+    static void WithTrialLength(float seconds, System.Action<Play> test)
+    {
+        float length = RemoteSettingLoader.NoAdTimer;
+        RemoteSettingLoader.NoAdTimer = seconds;
+        try
+        {
+            using var p = new Play();
+            test(p);
+        }
+        finally
+        {
+            RemoteSettingLoader.NoAdTimer = length;
+        }
+    }
+
+    [Fact]
+    public void J16_GarageLocksAndShowsCarsAndATestDriveEndingInALevelOffersTheCarThenCarZero() => WithTrialLength(8f, p =>
+    {
+        Do(p, "press NoThanks", "press Cars", "wait 0.5");
+        Assert.Contains("CarName=Buggy | [Locked] | [Normal] | StarsNeeded=0/5", p.Do("show CarItem(Clone) 2"));
+        Assert.Contains("CarName=Truck | [Locked] | [Normal] | StickersNeeded=0/1", p.Do("show CarItem(Clone) 3"));
+        Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 1.5");
+        Assert.Contains("CarName=Coupe | [Normal] | [Selected] | TimeLeft=1 min", p.Do("show CarItem(Clone) 4"));
+        Assert.Contains("CarName=Coupe", p.Do("show Garage"));
+        Do(p, "press Close", "wait 0.5", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
+        Assert.Contains("[Coupe]", p.Do("show Car"));
+
+        Do(p, "wait 3.5");
+        Assert.Contains("CarIap: on at (0.0, 0.0, -200.0) CarName=Coupe | Price=$0.99", p.Do("show CarIap"));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Contains("InfoText=" + T("Locale.PurchaseFailed"), Do(p, "press BuyCar", "show Info"));
+        Do(p, "press NoThanks", "wait 0.5");
+        Assert.Equal(0, CarModifier.Instance.CurrentCarId);
+        Assert.Contains("[Rally]", p.Do("show Car"));
+        Assert.Equal(1f, Time.timeScale);
+    });
+
+    [Fact]
+    public void ATestDriveEndingInTheMenuGoesBackToCarZeroAtOnceAndOffersTheCarInTheNextLevel() => WithTrialLength(1f, p =>
+    {
+        Do(p, "press NoThanks", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 2");
+        Assert.Equal(0, CarModifier.Instance.CurrentCarId);
+        Assert.Contains("CarName=Rally", p.Do("show Garage"));
+        Assert.Contains("CarName=Coupe | [Locked] | [Normal] | Price=$0.99", p.Do("show CarItem(Clone) 4"));
+        Do(p, "press Close", "wait 0.5", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
+        Assert.Contains("[Rally]", p.Do("show Car"));
+        Assert.Contains("CarIap: on at (0.0, 0.0, -200.0) CarName=Coupe", p.Do("show CarIap"));
+    });
+
+    [Fact]
+    public void OnlyAnOwnedCarIsKeptAsTheSelectedCarAcrossLaunches()
+    {
+        using var p = new Play();
+        try
+        {
+            AppStore.PaysForTests = true;
+            Do(p, "press NoThanks", "press Cars", "wait 0.5", "press Buy");
+        }
+        finally
+        {
+            AppStore.PaysForTests = false;
+        }
+        Do(p, "press Close", "wait 0.5", "press Cars", "wait 0.5", "press Select", "wait 0.5");
+        Assert.Contains("CarName=Coupe", p.Do("show Garage"));
+        Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 0.5");
+        Assert.Equal(4, CarModifier.Instance.CurrentCarId);
+        p.Relaunch();
+        Assert.Equal(3, CarModifier.Instance.CurrentCarId);
+        Assert.Contains("CarName=Coupe", p.Do("wait 0.5", "show Garage"));
+    }
+}
