@@ -32,7 +32,7 @@ public class GPSSaveGame : MonoBehaviour
             { "Scenes", SceneLoader.Instance.ToJson() },
             { "Cars", CarModifier.Instance.ToJson() },
         };
-        Singleton<GooglePlaySavedGamesManager>.Instance.SaveSnapshot(SnapshotName, Json.Serialize(data));
+        Singleton<GooglePlaySavedGamesManager>.Instance.SaveSnapshot(SnapshotName, Json.Serialize(data), SaveGame.Instance.GetPlayedTime());
     }
 
     public void Load()

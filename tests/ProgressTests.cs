@@ -142,7 +142,7 @@ public class ProgressTests
                 } },
             { "Cars", CarModifier.Instance.ToJson() },
         };
-        GooglePlaySavedGamesManager.Instance.SaveSnapshot("Save", Json.Serialize(cloud));
+        GooglePlaySavedGamesManager.Instance.SaveSnapshot("Save", Json.Serialize(cloud), 0);
         p.Do("wait 2");
         Assert.Equal(4, SaveGame.Instance.Resets);
         Assert.Equal(2, SaveGame.Instance.AdStars);

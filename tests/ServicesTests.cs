@@ -45,6 +45,8 @@ public class ServicesTests
             Assert.False(CarModifier.Instance.Cars[1].IsLocked);
             a.Do("pause on");
             snapshot = Cloud;
+            // The snapshot carries the time played, in milliseconds.
+            Assert.True(GooglePlaySavedGamesManager.Instance.PlayedTimes["Save"] >= 30000);
             best = SceneLoader.Instance.GetScene("Track01").Storage.GetBestTime();
             resets = SaveGame.Instance.Resets;
         }

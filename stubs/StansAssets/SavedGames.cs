@@ -7,6 +7,7 @@ using SA.Common.Pattern;
 public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager>
 {
     public readonly Dictionary<string, string> Snapshots = new Dictionary<string, string>();
+    public readonly Dictionary<string, long> PlayedTimes = new Dictionary<string, long>();
 
     public event Action<SnapshotResult> ActionSnapshotLoaded;
 
@@ -19,9 +20,10 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
         }
     }
 
-    public void SaveSnapshot(string name, string data)
+    public void SaveSnapshot(string name, string data, long playedTime)
     {
         Snapshots[name] = data;
+        PlayedTimes[name] = playedTime;
     }
 
     public void LoadSnapshot(string name)
