@@ -15,7 +15,7 @@ public static class Scenes
 {
     public const int CarLayer = 8, GroundLayer = 9, TileLayer = 10;
 
-    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins.</summary>
+    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins. Track08 is a practice track.</summary>
     public static readonly (string Name, string Visible, int Group, float Length, float T1, float T2, float T3, int Coins)[] Tracks =
     {
         ("Track01", "Welcome!", 0, 20, 7.5f, 6.5f, 5.5f, 0),
@@ -25,6 +25,7 @@ public static class Scenes
         ("Track05", "Snow", 1, 24, 9, 8, 6.8f, 0),
         ("Track06", "Ice", 1, 28, 10, 9, 7.8f, 0),
         ("Track07", "Champion", 2, 28, 10, 9, 7.8f, 0),
+        ("Track08", "Train", 2, 20, 7.5f, 6.5f, 5.5f, 0),
     };
 
     static readonly string[] CarNames = { "Rally", "Buggy", "Truck", "Coupe", "Van" };
@@ -148,7 +149,7 @@ public static class Scenes
         // Entry 0 is the menu scene: leaderboard ids (scene numbers) start at 1.
         loader.Scenes = new List<SceneDetails> { new SceneDetails { SceneName = Main.MainMenuName, VisibleName = "Menu", Group = -1 } };
         foreach (var t in Tracks)
-            loader.Scenes.Add(new SceneDetails { SceneName = t.Name, VisibleName = t.Visible, Group = t.Group, Mode = GameMode.Challenge, Target1 = t.T1, Target2 = t.T2, Target3 = t.T3, CollectableCount = t.Coins });
+            loader.Scenes.Add(new SceneDetails { SceneName = t.Name, VisibleName = t.Visible, Group = t.Group, Mode = t.Name == "Track08" ? GameMode.Practice : GameMode.Challenge, Target1 = t.T1, Target2 = t.T2, Target3 = t.T3, CollectableCount = t.Coins });
         Add<SaveGame>("SaveGame");
         Add<SettingsController>("Settings");
 

@@ -81,6 +81,8 @@ public class CrossPromoFullScreen : MonoBehaviour {
 
         if (anythingFound == false)
         {
+           OpenBigPromo(sorted[priorityIndex]);
+           GameDataController.Save(sorted[priorityIndex].Priority, "PromoRun");
            return;
         }
 

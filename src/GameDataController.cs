@@ -21,7 +21,6 @@ public static class GameDataController
             {
                 case int i: writer.Write(i); break;
                 case bool b: writer.Write(b); break;
-                case float f: writer.Write(f); break;
                 default: writer.Write(Convert.ToString(value)); break;
             }
         }
@@ -34,7 +33,6 @@ public static class GameDataController
             Type t = typeof(T);
             object value = t == typeof(int) ? reader.ReadInt32()
                 : t == typeof(bool) ? reader.ReadBoolean()
-                : t == typeof(float) ? reader.ReadSingle()
                 : (object)reader.ReadString();
             return (T)value;
         }

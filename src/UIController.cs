@@ -67,6 +67,12 @@ public class UIController : ControllerBase
             {
                 ChallengeUi.RaceOverUi.ShowNow();
             }
+            // After enough starts since the last test drive, a random locked car is offered for one.
+            int carId = SaveGame.Instance.AdResets >= RemoteSettingLoader.AdCounter ? CarModifier.Instance.GetRandomLockedCarId() : -1;
+            if (carId > -1)
+            {
+                MenuPopUpContainer.Instance.OpenTestDrivePopUp(carId);
+            }
         }
         _raceOver = raceOver;
 

@@ -46,6 +46,23 @@ public class GarageTests
     });
 
     [Fact]
+    public void ARaceOverAfterEnoughStartsOffersARandomLockedCarForATestDrive()
+    {
+        using var p = new Play();
+        // Two starts since the last test drive; this race's start is the third.
+        SaveGame.Instance.AdResets = 2;
+        Do(p, ProgressTests.ToChapter1);
+        Do(p, "press Track");
+        RaceTests.Until(p, () => TrackController.Instance != null && TrackController.Instance.RaceOver);
+        Assert.Contains("CarTrial: on", Do(p, "wait 0.5", "show CarTrial"));
+        Do(p, "press WatchAd", TestDrive, "wait 0.5");
+        // Only the locked cars with no star or sticker lock are offered.
+        Assert.Contains(CarModifier.Instance.CurrentCarId, new[] { 3, 4 });
+        Assert.True(CarModifier.Instance.GetTrialTimer() > 0);
+        Assert.Equal(0, SaveGame.Instance.AdResets);
+    }
+
+    [Fact]
     public void ATestDriveEndingInTheMenuGoesBackToCarZeroAtOnceAndOffersTheCarInTheNextLevel() => WithTrialLength(1f, p =>
     {
         Do(p, "press NoThanks", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 2");
@@ -61,15 +78,7 @@ public class GarageTests
     public void OnlyAnOwnedCarIsKeptAsTheSelectedCarAcrossLaunches()
     {
         using var p = new Play();
-        try
-        {
-            AppStore.PaysForTests = true;
-            Do(p, "press NoThanks", "press Cars", "wait 0.5", "press Buy");
-        }
-        finally
-        {
-            AppStore.PaysForTests = false;
-        }
+        DoPaid(p, "press NoThanks", "press Cars", "wait 0.5", "press Buy");
         Do(p, "press Close", "wait 0.5", "press Cars", "wait 0.5", "press Select", "wait 0.5");
         Assert.Contains("CarName=Coupe", p.Do("show Garage"));
         Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 0.5");

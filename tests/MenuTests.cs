@@ -287,8 +287,9 @@ public class MenuTests
         p.Do("press OpenPromo", "wait 0.5");
         Assert.Contains("https://example.com/promo-b", Host.OpenedUrls);
         Assert.Contains("PromoContent: off", p.Do("show PromoContent"));
-        // The best promo was shown; none ranks above it now.
+        // None ranks above the promo shown: the top one is shown again.
         p.Relaunch();
-        Assert.Contains("PromoContent: off", p.Do("wait 0.5", "show PromoContent"));
+        Assert.Contains("PromoContent: on", p.Do("wait 0.5", "show PromoContent"));
+        Assert.Equal("PromoB", Object.FindObjectOfType<CrossPromoFullScreen>().PromoImage.texture.name);
     }
 }

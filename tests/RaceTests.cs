@@ -76,6 +76,22 @@ public class RaceTests
     }
 
     [Fact]
+    public void J10_APracticeTrackShowsThePracticePanelAndItsLapsGoOn()
+    {
+        // Track08, a practice track, started on its own (scene index 9).
+        using var p = new Play(9);
+        Until(p, () => UIController.Instance != null);
+        Assert.Contains("Practice: on", p.Do("show Practice"));
+        Assert.Contains("TrackName=培养", p.Do("show Practice"));
+        Assert.Contains("RaceHud: off", p.Do("show RaceHud"));
+        Go(p);
+        Until(p, () => Track.CurrentLap == 1);
+        Assert.False(Track.RaceOver);
+        Assert.Equal("LAP 2", Object.FindObjectOfType<GoalAnimator>().Label.text);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void PauseResumeAndRewindDuringARace()
     {
         using var p = Race(1);

@@ -27,6 +27,20 @@ public class ServicesTests
         return output;
     }
 
+    /// <summary>Do with the store paying, which only a test may make it do.</summary>
+    internal static string DoPaid(Play p, params string[] commands)
+    {
+        AppStore.PaysForTests = true;
+        try
+        {
+            return Do(p, commands);
+        }
+        finally
+        {
+            AppStore.PaysForTests = false;
+        }
+    }
+
     /// <summary>Races Track01 and Track02 from the track list, unsteered (three stars each, no hits), and comes back to it.</summary>
     internal static void RaceFirstTwo(Play p) => Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 16",
         "press Close", "press Menu", "wait 2", "press Track 2", "wait 16", "press NoThanks", "press Menu", "wait 2");
@@ -76,15 +90,7 @@ public class ServicesTests
             snapshot = Cloud;
         }
         using var b = new Play();
-        try
-        {
-            AppStore.PaysForTests = true;
-            Do(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
-        }
-        finally
-        {
-            AppStore.PaysForTests = false;
-        }
+        DoPaid(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
         b.Relaunch();
         Cloud = snapshot;
         Do(b, "wait 2");
@@ -170,16 +176,8 @@ public class ServicesTests
     public void PaidPurchasesOnlyThroughTheTestOpenChapter3AndAllCars()
     {
         using var p = new Play();
-        try
-        {
-            AppStore.PaysForTests = true;
-            Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter3", "wait 0.5", "press BuyChapter", "wait 0.5",
-                "press Back", "wait 0.5", "press Cars", "wait 0.5", "press UnlockAll", "wait 0.5");
-        }
-        finally
-        {
-            AppStore.PaysForTests = false;
-        }
+        DoPaid(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter3", "wait 0.5", "press BuyChapter", "wait 0.5",
+            "press Back", "wait 0.5", "press Cars", "wait 0.5", "press UnlockAll", "wait 0.5");
         Assert.DoesNotContain("[Locked]", p.Do("show CarList"));
         p.Relaunch();
         Assert.Equal(2, SaveGame.Instance.IAPDone);
@@ -253,18 +251,13 @@ public class ServicesTests
     {
         using var p = new Play();
         int shown = Advertisement.Shown.Count;
-        try
+        if (paid)
         {
-            AppStore.PaysForTests = paid;
-            Do(p, paid ? "press BuyNoAds" : "press NoThanks");
+            DoPaid(p, "press BuyNoAds");
         }
-        finally
+        else
         {
-            AppStore.PaysForTests = false;
-        }
-        if (!paid)
-        {
-            Do(p, "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5");
+            Do(p, "press NoThanks", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5");
         }
         Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 6.5");
         Do(p, Restarts(6));
@@ -279,15 +272,7 @@ public class ServicesTests
     {
         using var p = new Play();
         int from = Analytics.Events.Count;
-        try
-        {
-            AppStore.PaysForTests = true;
-            Do(p, "press BuyNoAds");
-        }
-        finally
-        {
-            AppStore.PaysForTests = false;
-        }
+        DoPaid(p, "press BuyNoAds");
         Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 0.5");
         Assert.Equal(new[] { "IAPDone ShopItemID=noads", "欢迎！_start" }, Analytics.Events.Skip(from));
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace ProBuilder2.Common
 {
-    public enum Axis { Right, Left, Up, Down, Forward, Backward }
+    public enum Axis { Up }
 
     public class pb_Face
     {

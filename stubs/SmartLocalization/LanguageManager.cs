@@ -12,8 +12,6 @@ namespace SmartLocalization
     public class SmartCultureInfo
     {
         public string languageCode;
-        public string englishName;
-        public string nativeName;
     }
 
     public class LanguageManager : MonoBehaviour
@@ -49,7 +47,7 @@ namespace SmartLocalization
                 _languages = new List<SmartCultureInfo>();
                 foreach (Dictionary<string, object> l in (List<object>)Load("Languages"))
                 {
-                    _languages.Add(new SmartCultureInfo { languageCode = (string)l["languageCode"], englishName = (string)l["englishName"], nativeName = (string)l["nativeName"] });
+                    _languages.Add(new SmartCultureInfo { languageCode = (string)l["languageCode"] });
                 }
             }
             return _languages;

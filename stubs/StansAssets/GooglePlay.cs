@@ -73,7 +73,6 @@ public class GPAchievement
 
 public enum GPAchievementState
 {
-    STATE_REVEALED,
     STATE_UNLOCKED,
 }
 

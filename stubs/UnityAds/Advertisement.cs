@@ -45,7 +45,5 @@ namespace UnityEngine.Advertisements
     public enum ShowResult
     {
         Finished,
-        Skipped,
-        Failed,
     }
 }

@@ -4,23 +4,19 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok }
-
     public static class Analytics
     {
         // One line per event: its name, then key=value details.
         public static readonly List<string> Events = new List<string>();
 
-        public static AnalyticsResult CustomEvent(string customEventName)
+        public static void CustomEvent(string customEventName)
         {
             Events.Add(customEventName);
-            return AnalyticsResult.Ok;
         }
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add(customEventName + " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
-            return AnalyticsResult.Ok;
         }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             _name = name;
@@ -84,7 +82,7 @@ namespace UnityEngine
                 Collect(child.gameObject, includeInactive, list);
         }
 
-        static IEnumerable<GameObject> LiveActive()
+        internal static IEnumerable<GameObject> LiveActive()
         {
             foreach (var go in Engine.Objects.ToArray())
                 if (go.Live && go.activeInHierarchy) yield return go;
@@ -99,9 +97,8 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            foreach (var go in LiveActive())
-                if (go.tag == tag) return go;
-            return null;
+            var all = FindGameObjectsWithTag(tag);
+            return all.Length > 0 ? all[0] : null;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -39,9 +39,8 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (var go in Engine.Objects.ToArray())
+            foreach (var go in GameObject.LiveActive())
             {
-                if (!go.Live || !go.activeInHierarchy) continue;
                 if (go is T g) return g;
                 foreach (var c in go._components)
                     if (c is T t) return t;

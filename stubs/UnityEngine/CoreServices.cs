@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -59,7 +58,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -73,10 +71,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        internal static readonly Dictionary<string, string> Strings = new Dictionary<string, string>();
-
-        public static string GetString(string key) => Strings.TryGetValue(key, out var v) ? v : "";
-        public static void SetString(string key, string value) => Strings[key] = value;
+        public static string GetString(string key) => "";
     }
 
     public class TextAsset : Object
@@ -84,7 +79,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) => this.bytes = bytes;
 
         public byte[] bytes { get; }
-        public string text => new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF');
     }
 
     public static class Resources
@@ -92,7 +86,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             if (typeof(T) != typeof(TextAsset)) return null;
-            foreach (var ext in new[] { ".txt", ".json", ".bytes", "" })
+            foreach (var ext in new[] { ".txt", ".json" })
             {
                 var file = Path.Combine(Host.ResourcesPath, path + ext);
                 if (File.Exists(file)) return (T)(Object)new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };

@@ -118,7 +118,6 @@ namespace UnityEngine
             Engine.Reset();
             Physics.Reset();
             Input.Reset();
-            PlayerPrefs.Strings.Clear();
             OpenedUrls.Clear();
             Errors.Clear();
             Random.R = new System.Random(Seed);

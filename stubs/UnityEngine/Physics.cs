@@ -115,10 +115,9 @@ namespace UnityEngine
 
         static IEnumerable<T> Live<T>() where T : Component
         {
-            foreach (var go in Engine.Objects.ToArray())
-                if (go.Live && go.activeInHierarchy)
-                    foreach (var c in go._components.ToArray())
-                        if (c is T t) yield return t;
+            foreach (var go in GameObject.LiveActive())
+                foreach (var c in go._components.ToArray())
+                    if (c is T t) yield return t;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)

@@ -63,9 +63,8 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public Gradient colorGradient { get; set; }
-        public int ClearCount { get; private set; }
 
-        public void Clear() => ClearCount++;
+        public void Clear() { }
     }
 
     public class Material : Object

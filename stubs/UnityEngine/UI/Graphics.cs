@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint }
+        public enum Transition { ColorTint }
 
         public ColorBlock colors { get; set; }
         public bool interactable { get; set; } = true;
