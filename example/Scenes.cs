@@ -15,7 +15,7 @@ public static class Scenes
 {
     public const int CarLayer = 8, GroundLayer = 9, TileLayer = 10;
 
-    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins. Track08 is a practice track.</summary>
+    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins. Track08 is a practice track, Track09 a race against an AI car.</summary>
     public static readonly (string Name, string Visible, int Group, float Length, float T1, float T2, float T3, int Coins)[] Tracks =
     {
         ("Track01", "Welcome!", 0, 20, 7.5f, 6.5f, 5.5f, 0),
@@ -26,6 +26,7 @@ public static class Scenes
         ("Track06", "Ice", 1, 28, 10, 9, 7.8f, 0),
         ("Track07", "Champion", 2, 28, 10, 9, 7.8f, 0),
         ("Track08", "Train", 2, 20, 7.5f, 6.5f, 5.5f, 0),
+        ("Track09", "Angle", 2, 20, 7.5f, 6.5f, 5.5f, 0),
     };
 
     static readonly string[] CarNames = { "Rally", "Buggy", "Truck", "Coupe", "Van" };
@@ -149,7 +150,7 @@ public static class Scenes
         // Entry 0 is the menu scene: leaderboard ids (scene numbers) start at 1.
         loader.Scenes = new List<SceneDetails> { new SceneDetails { SceneName = Main.MainMenuName, VisibleName = "Menu", Group = -1 } };
         foreach (var t in Tracks)
-            loader.Scenes.Add(new SceneDetails { SceneName = t.Name, VisibleName = t.Visible, Group = t.Group, Mode = t.Name == "Track08" ? GameMode.Practice : GameMode.Challenge, Target1 = t.T1, Target2 = t.T2, Target3 = t.T3, CollectableCount = t.Coins });
+            loader.Scenes.Add(new SceneDetails { SceneName = t.Name, VisibleName = t.Visible, Group = t.Group, Mode = t.Name == "Track08" ? GameMode.Practice : t.Name == "Track09" ? GameMode.Racing : GameMode.Challenge, Target1 = t.T1, Target2 = t.T2, Target3 = t.T3, CollectableCount = t.Coins });
         Add<SaveGame>("SaveGame");
         Add<SettingsController>("Settings");
 
@@ -623,6 +624,15 @@ public static class Scenes
             sp.SpeedTime = new[] { 2f, 2f, 2f, 2f };
             Trigger(Obj("KillZone", root, 3.5f, 0.2f, 12), 3, 6).gameObject.AddComponent<KillTrigger>();
             Trigger(Obj("AchievementZone", root, 0, 0.2f, 16), 4, 1).gameObject.AddComponent<AchievementTrigger>().Id = "Achievement.HeliHopper";
+        }
+        if (d.Name == "Track09")
+        {
+            var ai = Car(root, circuit);
+            ai.name = "AICar";
+            ai.transform.position = new Vector3(1.5f, 0.195f, 0);
+            ai.playerNumber = 2;
+            ai.GetComponent<CarAI>().enabled = true;
+            ai.GetComponent<CarAI>().Circuit = circuit;
         }
         if (d.Name == "Track01") Tools(root);
         if (d.Name == "Track04")

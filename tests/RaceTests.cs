@@ -92,6 +92,23 @@ public class RaceTests
     }
 
     [Fact]
+    public void ARaceShowsTheRaceHudAndTheAICarSteersForTheGates()
+    {
+        // Track09, a race against an AI car beside the player, started on its own (scene index 10).
+        using var p = new Play(10);
+        Until(p, () => UIController.Instance != null);
+        Assert.Contains("RaceHud: on", p.Do("show RaceHud"));
+        Assert.Contains("Practice: off", p.Do("show Practice"));
+        var ai = GameObject.Find("AICar").GetComponent<CarAI>();
+        Go(p);
+        // The gates lie on the line to its left.
+        Assert.True(ai.angle < 0);
+        Until(p, () => ai.transform.position.z > 10);
+        Assert.True(Mathf.Abs(ai.transform.position.x) < 1.5f);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void PauseResumeAndRewindDuringARace()
     {
         using var p = Race(1);
