@@ -14,7 +14,9 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        Runner.Boot(args.Length > 0 ? args[0] : "data", args.Length > 1 ? int.Parse(args[1]) : 0);
+        string data = args.Length > 0 ? args[0] : "data";
+        Console.Write(Runner.Boot(data, args.Length > 1 ? int.Parse(args[1]) : 0,
+            args.Length > 2 ? args[2] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(data)), "server")));
         Console.WriteLine("ready: type commands (list, press NAME, key UpArrow down, wait 1, show NAME, quit)");
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -50,20 +52,32 @@ public static class Runner
     static PointerEventData _pointer;
     static readonly Dictionary<string, int> Seen = new Dictionary<string, int>();
 
-    /// <summary>Starts the player on a scene (0, the splash, as a build does; a track index as the editor's play button).</summary>
-    public static void Boot(string dataFolder, int scene = 0)
+    /// <summary>
+    /// Starts the player on a scene (0, the splash, as a build does; a track index as the editor's play button), with the
+    /// device's data folder and the outside services' folder. A track behind the chapter 3 purchase is refused for the splash.
+    /// </summary>
+    public static string Boot(string dataFolder, int scene, string serverFolder)
     {
         Host.Reset();
         _errors = 0;
+        Answered.Clear();
         Directory.CreateDirectory(dataFolder);
+        Directory.CreateDirectory(serverFolder);
         Host.PersistentDataPath = Path.GetFullPath(dataFolder);
+        Host.ServerPath = Path.GetFullPath(serverFolder);
         Host.Log = null;
         _pointer = null;
         Listener.Calls.Clear();
         Scenes.Register();
         foreach (var l in Lists()) Seen[l.Key] = l.Value.Count;
         Host.Start(scene);
+        if (scene > 1 && Scenes.Tracks[scene - 2].Group == 2 && SaveGame.Instance.Chap3 == 0)
+        {
+            Boot(dataFolder, 0, serverFolder);
+            return "scene " + scene + " is behind the chapter 3 purchase: starting on the splash\n";
+        }
         Run(30);
+        return "";
     }
 
     public static string Command(string line)
@@ -106,7 +120,7 @@ public static class Runner
             case "wait": Run((int)Math.Round(F(arg) / Dt)); break;
             case "show": Show(arg, a.Length > 2 ? int.Parse(a[2]) : 1); break;
             case "list": Say(string.Join(" ", Buttons().Select(b => b.label))); break;
-            case "send": Host.SendMessage(arg, a[2], a.Length > 3 ? a[3] : ""); Run(1); break;
+            case "send": Send(arg, a[2], a.Length > 3 ? a[3] : ""); break;
             case "net": Host.InternetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; Run(1); break;
             case "pause": Host.ApplicationPause(on); Run(1); break;
             case "quit": Host.ApplicationQuit(); Say("bye"); break;
@@ -117,6 +131,24 @@ public static class Runner
             case "events": Events(); break;
             default: Say("commands: press NAME [N], key KEY down|up, button NAME down|up, axis NAME V, mouse N down|up, drag X Y (stick, pixels from its centre), release, wait S, show NAME [N], list, send OBJ METHOD ARG, net on|off, pause on|off, gizmos NAME, editor NAME METHOD, hit NAME SPEED, log on|off, events, quit"); break;
         }
+    }
+
+    static readonly Dictionary<string, int> Answered = new Dictionary<string, int>();
+
+    /// <summary>
+    /// The Android side's answers: a video's result once for each showVideo the game asked for, and an opened ghost link.
+    /// </summary>
+    static void Send(string obj, string method, string arg)
+    {
+        int asked = AndroidJavaObject.Calls.Count(c => c.EndsWith(".showVideo(" + obj + ")"));
+        if (method == "RewardVideoCompleted" && asked > Answered.GetValueOrDefault(obj)) Answered[obj] = asked;
+        else if (!(obj == "GhostNetwork" && method == "GhostLinkOpened"))
+        {
+            Say("the Android side sends no " + method + " to " + obj + " now");
+            return;
+        }
+        Host.SendMessage(obj, method, arg);
+        Run(1);
     }
 
     static void Say(string s) => _out.Append(s).Append('\n');
@@ -223,7 +255,7 @@ public static class Runner
     /// <summary>An editor step: calls a public method on the object's component that has it, then shows its fields and the boxes it made.</summary>
     static void Editor(GameObject go, string method)
     {
-        foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).Where(x => x.gameObject == go))
+        foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).Where(x => x.gameObject == go && (x is ColliderCombiner || x is LevelRoot)))
         {
             var m = c.GetType().GetMethod(method, Type.EmptyTypes);
             if (m == null) continue;

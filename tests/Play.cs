@@ -11,9 +11,13 @@ public sealed class Play : IDisposable
 {
     public readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-    public Play(int scene = 0)
+    public readonly string Server;
+
+    /// <summary>A launch on a device of its own; devices given the same server folder share the outside services.</summary>
+    public Play(int scene = 0, string server = null)
     {
-        Runner.Boot(Data, scene);
+        Server = server ?? Data + "-server";
+        Runner.Boot(Data, scene, Server);
     }
 
     public string Do(params string[] commands)
@@ -26,12 +30,13 @@ public sealed class Play : IDisposable
     public void Relaunch(int scene = 0)
     {
         Host.ApplicationQuit();
-        Runner.Boot(Data, scene);
+        Runner.Boot(Data, scene, Server);
     }
 
     public void Dispose()
     {
         Host.Reset();
         if (Directory.Exists(Data)) Directory.Delete(Data, true);
+        if (Directory.Exists(Data + "-server")) Directory.Delete(Data + "-server", true);
     }
 }

@@ -216,7 +216,10 @@ public class ServicesTests
         Assert.Equal("com.unity3d.player.UnityPlayer.currentActivity.showVideo(CarTrial)", AndroidJavaObject.Calls.Skip(android).Single());
         Assert.Equal(-1, CarModifier.Instance.GetTrialTimer());
         Assert.Contains("CarTrial: on", p.Do("show CarTrial"));
-        Do(p, "send CarTrial RewardVideoCompleted 1", "wait 0.5");
+        // One answer a video: a second one, unasked, grants nothing.
+        Assert.Contains("sends no RewardVideoCompleted", p.Do("send CarTrial RewardVideoCompleted 1"));
+        Assert.Equal(-1, CarModifier.Instance.GetTrialTimer());
+        Do(p, "press WatchAd", "send CarTrial RewardVideoCompleted 1", "wait 0.5");
         Assert.Equal(3, CarModifier.Instance.CurrentCarId);
         Assert.Contains("CarName=Coupe | [Normal] | [Selected] | TimeLeft=10 min", p.Do("show CarItem(Clone) 4"));
         Assert.Contains("CarTrial: off", p.Do("show CarTrial"));

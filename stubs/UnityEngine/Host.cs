@@ -12,6 +12,8 @@ namespace UnityEngine
 
         public static TextWriter Log { get; set; }
         public static string PersistentDataPath { get; set; } = Path.GetTempPath();
+        // Not a device's: the folder where the outside services' stand-ins (ghost server, saved games) keep what they hold.
+        public static string ServerPath { get; set; } = Path.GetTempPath();
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string ResourcesPath { get; set; } = AppContext.BaseDirectory + "/Resources";
         public static List<string> OpenedUrls { get; } = new List<string>();
