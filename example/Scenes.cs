@@ -141,6 +141,9 @@ public static class Scenes
     static void Menu()
     {
         var main = Add<Main>("Main");
+        var mainTexts = main.gameObject.AddComponent<MenuLocalization>();
+        mainTexts.IsPopUp = false;
+        mainTexts.StartsWithString = "Locale.";
         main.LoadingCover = Ui("LoadingCover", main.transform, false);
         Txt("Locale.Loading", main.LoadingCover.transform, "Loading");
 
@@ -162,7 +165,7 @@ public static class Scenes
         var audio = audioGo.AddComponent<AudioController>();
         Func<string, AudioController.AudioItem> item = n => new AudioController.AudioItem { name = n, clips = new[] { new AudioClip { name = n } } };
         audio.MusicItems = new[] { "MenuMusic", "IngameMusic" }.Select(item).ToList();
-        audio.AudioItems = Enum.GetNames(typeof(AudioTag.AudioTagEffect)).Skip(1).Select(item).ToList();
+        audio.AudioItems = Enum.GetNames(typeof(AudioTag.AudioTagEffect)).Where(n => n != "None").Select(item).ToList();
         audio.SFXMixerGroup = sfx;
         audio.AdsSnapshot = new AudioMixerSnapshot { name = "Ads" };
         audio.NormalSnapshot = new AudioMixerSnapshot { name = "Normal" };
@@ -290,8 +293,8 @@ public static class Scenes
         sl.GcButton = Btn("GCButton", achTop.transform, sl, s => s.ButtonOpenAchievements()).gameObject;
         Inputs(achTop, back, back, sl.GcButton.transform);
         ach.Inputs.CloseAction = back;
-        // Saved inactive: opening it activates it, and its OnEnable builds the list.
-        ach.gameObject.SetActive(false);
+        // The panel is its own content: closing it disables the list, and opening it again rebuilds the list in OnEnable.
+        ach.ActiveContent = ach.gameObject;
 
         var groups = Panel("GroupPanel", t, out c);
         mc.groupPanel = groups.GetComponent<Animator>();
@@ -321,7 +324,7 @@ public static class Scenes
         sl._topPanel = top;
         sl._leaderBoardPanel = lb;
         sl.StarCountText = Txt("Stars", top.transform);
-        var hint = Ui("NextCar", panel.transform);
+        var hint = Ui("NextCar", panel.transform, false);
         sl.NextCarInCounterText = Txt("NextCarStars", hint.transform);
         CarView("NextCarModel", hint.transform, false);
         sl.GameCenterObject = Btn("Leaderboards", top.transform, sl, s => s.ButtonOpenLeaderboards()).gameObject;
@@ -392,8 +395,7 @@ public static class Scenes
         cm._panel = m.CarPopup.GetComponent<MenuPanel>();
         Inputs(m.CarPopup, close, close);
 
-        // Open at load: the track lists take its first button for the controller row.
-        m.NoAdsPopup = Pop("NoAdsPopup", t, false, true);
+        m.NoAdsPopup = Pop("NoAdsPopup", t, false);
         var n = m.NoAdsPopup.transform;
         var no = Btn("NoThanks", n, m.NoAdsPopup, p => p.Close());
         Inputs(n, no, Btn("BuyNoAds", n, m, p => p.ButtonNoAds()), no);
@@ -716,7 +718,11 @@ public static class Scenes
         var trails = Obj("Trails", b, 0, 0, 0).AddComponent<CarTrails>();
         trails.TrailPrefab = Obj("Trail", trails.transform, 0, -0.1f, -0.15f);
         trails.TrailPrefab.AddComponent<TrailRenderer>();
-        trails.Coloring = new List<CarTrails.TrailTypeColors> { new CarTrails.TrailTypeColors { Type = CarTrails.TrailType.Asphalt, TrailColor = new Gradient() } };
+        trails.Coloring = new List<CarTrails.TrailTypeColors>
+        {
+            new CarTrails.TrailTypeColors { Type = CarTrails.TrailType.Asphalt, TrailColor = new Gradient() },
+            new CarTrails.TrailTypeColors { Type = CarTrails.TrailType.Snow, TrailColor = new Gradient() },
+        };
         var hits = Obj("Hits", t, 0, 0, 0);
         hits.AddComponent<ParticleSystem>();
         car.HitParticle = hits.AddComponent<HitParticles>();

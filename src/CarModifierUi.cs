@@ -59,6 +59,7 @@ public class CarModifierUi : MonoBehaviour
 		{
 			CustomInputController.Instance.SetCurrentButtons(_panel, 0);
 		}
+		OnEnable();
 	}
 
 	/// <summary>
@@ -103,8 +104,8 @@ public class CarModifierUi : MonoBehaviour
 	{
 		UnlockAllPrize.gameObject.SetActive(value: false);
 		Debug.Log((object)"汽车修改界面=1=");
-		// Start fills _carItems; the first enable runs before Start, so nothing is refreshed until
-		// the items exist.
+		// Start fills _carItems; the first enable runs before Start, which refreshes the items once
+		// they exist.
 		if (_carItems == null)
 		{
 			return;

@@ -107,6 +107,7 @@ public class CarTrails : MonoBehaviour
                 // Reuses pool entries in round-robin order, so the oldest of the ten trails gets
                 // overwritten.
                 _trailObject = _pool[_poolCounter];
+                _currentTrailType = trailType;
 
                 //parent to car so it will follow it
                 _trailObject.transform.parent = this.transform.parent;

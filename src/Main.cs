@@ -27,14 +27,15 @@ public class Main : MonoBehaviour
     }
 
     /// <summary>
-    /// The no-ads pop-up, open as the menu loads, closes by itself shortly after. A track scene
-    /// started on its own (ContentLoader loaded this scene on top of it) is SceneLoader's Current
-    /// after its Start: that level starts at once.
+    /// Once the menu has loaded, the no-ads pop-up opens as ShowNoAds opens it (in the language just
+    /// picked) and closes by itself shortly after. A track scene started on its own (ContentLoader
+    /// loaded this scene on top of it) is SceneLoader's Current after its Start: that level starts.
     /// </summary>
     private IEnumerator Start()
     {
-        MenuPopUpContainer.Instance.ShowNoAdsFast();
         yield return null;
+        MenuPopUpContainer.Instance.ShowNoAds();
+        MenuPopUpContainer.Instance.ShowNoAdsFast();
         if (SceneLoader.Instance.Current != null) StartLevel();
     }
 

@@ -65,7 +65,7 @@ public class MenuTrackScrollList : MonoBehaviour
         {
 			_topPanel.Inputs.InObjects = new GameObject[3];
             _topPanel.Inputs.InObjects[0] = ignoreObject;
-            _topPanel.Inputs.InObjects[1] = MenuPopUpContainer.Instance.NoAdsPopup.GetComponentInChildren<Button>().gameObject;
+            _topPanel.Inputs.InObjects[1] = MenuPopUpContainer.Instance.NoAdsPopup.GetComponentInChildren<Button>(true).gameObject;
             _topPanel.Inputs.InObjects[2] = _topPanel.Inputs.CloseAction.gameObject;
         }
         else

@@ -26,8 +26,10 @@ public class GarageTests
     [Fact]
     public void J16_GarageLocksAndShowsCarsAndATestDriveEndingInALevelOffersTheCarThenCarZero() => WithTrialLength(8f, p =>
     {
-        Do(p, "press NoThanks", "press Cars", "wait 0.5");
-        Assert.Contains("CarName=Buggy | [Locked] | [Normal] | StarsNeeded=0/5", p.Do("show CarItem(Clone) 2"));
+        // Five stars from an earlier launch unlock the Buggy at the garage's first opening in this one.
+        ProgressTests.Seed(p, ("Track01", 6f), ("Track02", 4.9f), ("Track03", 8.5f));
+        Do(p, "press Cars", "wait 0.5");
+        Assert.EndsWith("CarName=Buggy | [Normal]", p.Do("show CarItem(Clone) 2").TrimEnd());
         Assert.Contains("CarName=Truck | [Locked] | [Normal] | StickersNeeded=0/1", p.Do("show CarItem(Clone) 3"));
         Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 1.5");
         Assert.Contains("CarName=Coupe | [Normal] | [Selected] | TimeLeft=1 min", p.Do("show CarItem(Clone) 4"));
@@ -65,7 +67,7 @@ public class GarageTests
     [Fact]
     public void ATestDriveEndingInTheMenuGoesBackToCarZeroAtOnceAndOffersTheCarInTheNextLevel() => WithTrialLength(1f, p =>
     {
-        Do(p, "press NoThanks", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 2");
+        Do(p, "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 2");
         Assert.Equal(0, CarModifier.Instance.CurrentCarId);
         Assert.Contains("CarName=Rally", p.Do("show Garage"));
         Assert.Contains("CarName=Coupe | [Locked] | [Normal] | Price=$0.99", p.Do("show CarItem(Clone) 4"));
@@ -78,7 +80,7 @@ public class GarageTests
     public void OnlyAnOwnedCarIsKeptAsTheSelectedCarAcrossLaunches()
     {
         using var p = new Play();
-        DoPaid(p, "press NoThanks", "press Cars", "wait 0.5", "press Buy");
+        DoPaid(p, "press Cars", "wait 0.5", "press Buy");
         Do(p, "press Close", "wait 0.5", "press Cars", "wait 0.5", "press Select", "wait 0.5");
         Assert.Contains("CarName=Coupe", p.Do("show Garage"));
         Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 0.5");

@@ -45,7 +45,7 @@ public class LevelToolsTests
     {
         using var p = new Play();
         Object.FindObjectOfType<IOSPostEffects>().UseIOSPostEffects = false;
-        p.Do("press NoThanks", "press Play", "wait 0.3", "press Chapter1", "wait 0.3", "press Track");
+        p.Do("press Play", "wait 0.3", "press Chapter1", "wait 0.3", "press Track");
         RaceTests.Until(p, () => UIController.Instance != null);
         Assert.StartsWith("PostQuad: off", p.Do("show PostQuad"));
         Assert.Empty(Host.Errors);

@@ -66,7 +66,7 @@ public class MenuTests
     public void J03_MenuButtonsSwitchPanelsAndBackReturns()
     {
         using var p = new Play();
-        p.Do("press NoThanks", "press Options", "wait 0.3");
+        p.Do("press Options", "wait 0.3");
         Assert.Equal(MenuType.Options, Menu.CurrentMenu);
         Assert.Equal("Back Audio Extra", p.Do("list").Trim());
         // Input focus is on the options panel: Cancel is its back button.
@@ -90,7 +90,7 @@ public class MenuTests
     public void PanelStackStaysBalancedOnBack()
     {
         using var p = new Play();
-        p.Do("press NoThanks", "wait 0.3");
+        p.Do("wait 0.3");
         // By keys only: Play, Chapter 1, back twice, then Submit presses Play again.
         foreach (var b in new[] { "Submit", "Submit", "Cancel", "Cancel", "Submit" }) p.Do("button " + b + " down", "button " + b + " up", "wait 0.3");
         Assert.Equal(MenuType.GroupSelection, Menu.CurrentMenu);
@@ -106,7 +106,7 @@ public class MenuTests
     public void J04_ChapterTwoNeedsStarsAndChapterThreeItsPurchase()
     {
         using var p = new Play();
-        p.Do("press NoThanks", "press Play", "wait 0.3", "press Chapter2", "wait 0.1");
+        p.Do("press Play", "wait 0.3", "press Chapter2", "wait 0.1");
         Assert.Contains("InfoText=" + Text("Locale.InfoMoreStars"), p.Do("show Info"));
         Assert.Equal(MenuType.GroupSelection, Menu.CurrentMenu);
         p.Do("press Chapter3", "wait 0.3");
@@ -116,7 +116,7 @@ public class MenuTests
 
         // Six stars from chapter 1 open chapter 2; chapter 3 stays behind its purchase.
         ProgressTests.Seed(p, ("Track01", 5f), ("Track02", 4f));
-        p.Do("press NoThanks", "press Play", "wait 0.3", "press Chapter3", "wait 0.1");
+        p.Do("press Play", "wait 0.3", "press Chapter3", "wait 0.1");
         Assert.Equal(MenuType.GroupSelection, Menu.CurrentMenu);
         p.Do("press Chapter2", "wait 0.3");
         Assert.Equal(MenuType.TrackSelection, Menu.CurrentMenu);
@@ -180,7 +180,7 @@ public class MenuTests
     public void J13_SettingsStepVolumesToggleAndAreSavedOnClose()
     {
         using var p = new Play();
-        p.Do("press NoThanks", "press Options", "wait 0.3", "press Audio", "press Music", "press Music", "press Effects");
+        p.Do("press Options", "wait 0.3", "press Audio", "press Music", "press Music", "press Effects");
         Assert.Contains("MusicValue=IIIII | EffectsValue=IIII", p.Do("show AudioSettings"));
         Assert.Equal(0f, AudioController.Instance.GetMusicVolume());
         p.Do("press Music");
@@ -188,8 +188,8 @@ public class MenuTests
         p.Do("press Haptics", "press Extra", "press Ghost");
         Assert.Contains("Impact Medium", TapticPlugin.TapticManager.Calls);
         Assert.Contains("GhostTick: off", p.Do("show GhostTick"));
-        p.Do("press Back", "wait 0.3");
 
+        // Quitting with the options open disables them, which saves.
         p.Relaunch();
         Assert.Equal(0, SettingsController.Instance.MusicVolume);
         Assert.Equal(4, SettingsController.Instance.EffectsVolume);
@@ -205,10 +205,16 @@ public class MenuTests
         CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
         try
         {
+            // A track started on its own picks the first language too: Main's texts and the HUD follow it.
+            using (var track = new Play(2))
+            {
+                Assert.Contains("Info=打破时间！", track.Do("wait 1", "show StartInfo"));
+                Assert.Equal("加载中", Main.Instance.LoadingCover.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            }
             using var p = new Play();
             Assert.Contains("Locale.Play=开始游戏", p.Do("show Play"));
             Assert.Equal("制作人员", Credits.text);
-            p.Do("press NoThanks", "press Options", "wait 0.3", "press Extra", "press Language", "wait 0.1", "press English");
+            p.Do("press Options", "wait 0.3", "press Extra", "press Language", "wait 0.1", "press English");
             p.Do("press Close", "press CloseExtra", "press Back", "wait 0.3");
             Assert.Contains("Locale.Play=Play", p.Do("show Play"));
             Assert.Equal("Credits", Credits.text);
@@ -253,8 +259,8 @@ public class MenuTests
         // Chapter 1 up to its last track played (one star each) except Track01.
         ProgressTests.Seed(p, ("Track02", 5.9f), ("Track03", 8.9f), ("Track04", 7.4f));
         var pops = MenuPopUpContainer.Instance;
-        // The no-ads pop-up open at launch closes by itself.
-        Assert.Contains("NoAdsPopup: off", p.Do("wait 2.2", "show NoAdsPopup"));
+        // Not played yet: no no-ads pop-up at launch.
+        Assert.Contains("NoAdsPopup: off", p.Do("show NoAdsPopup"));
         Assert.False(pops.PopUpCamera.enabled);
 
         p.Do(ProgressTests.ToChapter1);
@@ -274,6 +280,12 @@ public class MenuTests
         p.Do("press NoThanks", "wait 0.5");
         Assert.False(pops.PopUpCamera.enabled);
         Assert.Empty(Host.Errors);
+
+        // Once played, a launch opens it with its tries and price, and it closes by itself.
+        p.Relaunch();
+        Assert.Contains("NoAdsPopup: on at (0.0, 0.0, -200.0) Tries=" + string.Format(Text("Locale.AdInXTries"), 5), p.Do("show NoAdsPopup"));
+        Assert.Contains("Price=$1.99", p.Do("show NoAdsPopup"));
+        Assert.Contains("NoAdsPopup: off", p.Do("wait 2.2", "show NoAdsPopup"));
     }
 
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>Level loading, progress and saved stats (issue 3), through the start.</summary>
 public class ProgressTests
 {
-    public static readonly string[] ToChapter1 = { "press NoThanks", "press Play", "wait 0.3", "press Chapter1", "wait 0.3" };
+    public static readonly string[] ToChapter1 = { "press Play", "wait 0.3", "press Chapter1", "wait 0.3" };
 
     /// <summary>Stored best times, as an earlier session left them; the next launch reads them.</summary>
     internal static void Seed(Play p, params (string Scene, float Best)[] bests)
@@ -90,7 +90,7 @@ public class ProgressTests
         Assert.Equal(3, SceneLoader.Instance.CalculateStarCountForGroup(0));
         Assert.Equal(3, SaveGame.Instance.TotalStars);
         // So chapter 2 (6 stars) stays shut.
-        p.Do("press NoThanks", "press Play", "wait 0.3", "press Chapter2", "wait 0.1");
+        p.Do("press Play", "wait 0.3", "press Chapter2", "wait 0.1");
         Assert.Equal(MenuType.GroupSelection, Object.FindObjectOfType<MainController>().CurrentMenu);
     }
 

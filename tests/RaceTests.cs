@@ -20,7 +20,7 @@ public class RaceTests
             for (int i = 1; i <= done; i++) SceneLoader.Instance.SaveSceneStorage("Track0" + i, new SceneStorage { BestTime50 = 4f });
             p.Relaunch();
         }
-        p.Do("press NoThanks", "press ClosePromo", "press Play", "wait 0.3", "press Chapter" + chapter, "wait 0.3", "press Track " + n);
+        p.Do("press ClosePromo", "press Play", "wait 0.3", "press Chapter" + chapter, "wait 0.3", "press Track " + n);
         Until(p, () => UIController.Instance != null);
         return p;
     }
@@ -315,7 +315,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void SnowDustOnlyOnSnow()
+    public void SnowDustAndSnowTrailsOnSnow()
     {
         using var p = Race(1, 2);
         Go(p, 2);
@@ -323,6 +323,9 @@ public class RaceTests
         p.Do("key RightArrow down", "wait 0.5");
         Assert.True(body.Find("SnowDust").GetComponent<ParticleSystem>().RateOverTimeMultiplier > 0);
         Assert.Equal(0, body.Find("Drift").GetComponent<ParticleSystem>().RateOverTimeMultiplier);
+        // One trail for the whole skid, in the snow colour.
+        var trail = Track.Root.GetComponentsInChildren<TrailRenderer>().Single(t => t.enabled);
+        Assert.Same(body.GetComponentInChildren<CarTrails>().Coloring[1].TrailColor, trail.colorGradient);
         Assert.Empty(Host.Errors);
     }
 

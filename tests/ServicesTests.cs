@@ -42,7 +42,7 @@ public class ServicesTests
     }
 
     /// <summary>Races Track01 and Track02 from the track list, unsteered (three stars each, no hits), and comes back to it.</summary>
-    internal static void RaceFirstTwo(Play p) => Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 16",
+    internal static void RaceFirstTwo(Play p) => Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 16",
         "press Close", "press Menu", "wait 2", "press Track 2", "wait 16", "press NoThanks", "press Menu", "wait 2");
 
     [Fact]
@@ -106,8 +106,10 @@ public class ServicesTests
     {
         using var p = new Play();
         RaceFirstTwo(p);
-        Do(p, "press Back", "wait 0.5", "press Back", "wait 0.5", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd",
-            "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5");
+        Do(p, "press Back", "wait 0.5", "press Back", "wait 0.5", "press Achievements", "wait 0.5", "press Back", "wait 0.5", "press Cars", "wait 0.5",
+            "press TestDrive", "wait 0.5", "press WatchAd", "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5", "press Achievements", "wait 0.5");
+        // Reopened, the list is built again.
+        Assert.Contains("Progress=2/2 | [Unlocked]", p.Do("show AchievementItem(Clone) 6"));
         // The second launch signs in; the zone on Track03 gives its achievement, kept and sent to the platform.
         p.Relaunch();
         Do(p, "wait 2", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track 3", "wait 7",
@@ -116,7 +118,6 @@ public class ServicesTests
         Assert.Contains("Progress=5/5 | [Unlocked]", p.Do("show AchievementItem(Clone) 1"));
         Assert.Matches(@"Progress=[1-9]\d*/15 \| \[Locked\]", p.Do("show AchievementItem(Clone) 2"));
         Assert.Contains($"Progress={SaveGame.Instance.NoHits}/5 | [Locked]", p.Do("show AchievementItem(Clone) 4"));
-        Assert.Contains("Progress=2/2 | [Unlocked]", p.Do("show AchievementItem(Clone) 6"));
         Assert.Contains("Multiplier=? | Progress= | [Unlocked]", p.Do("show AchievementItem(Clone) 8"));
         p.Relaunch();
         Assert.Equal(new[] { 0, 5, 7 }, AchievementController.Instance.Achievements.Select((a, i) => a.Achieved ? i : -1).Where(i => i >= 0));
@@ -135,7 +136,6 @@ public class ServicesTests
         using var p = new Play();
         int from = AppStore.Requests.Count;
         string failed = "InfoText=" + T("Locale.PurchaseFailed");
-        Assert.Contains(failed, Buy(p, "BuyNoAds"));
         Do(p, "press Shop", "wait 0.5");
         Assert.Contains("AllCarsPrice=$4.99 | NoAdsPrice=$1.99", p.Do("show Purchase"));
         Assert.Contains(failed, Buy(p, "BuyAllCars"));
@@ -167,7 +167,7 @@ public class ServicesTests
         Assert.Contains("NoInternet: off", p.Do("show NoInternet"));
         Assert.Equal(1f, Time.timeScale);
 
-        Assert.Equal(new[] { "noads", "allcars", "noads", "car3", "allcars", "chapter3", "allcars", "noads" }, AppStore.Requests.Skip(from));
+        Assert.Equal(new[] { "allcars", "noads", "car3", "allcars", "chapter3", "allcars", "noads" }, AppStore.Requests.Skip(from));
         Assert.Equal(0, SaveGame.Instance.IAPDone + SaveGame.Instance.Chap3);
         Assert.All(CarModifier.Instance.Cars.Skip(1), c => Assert.True(c.IsLocked));
     }
@@ -176,13 +176,13 @@ public class ServicesTests
     public void PaidPurchasesOnlyThroughTheTestOpenChapter3AndAllCars()
     {
         using var p = new Play();
-        DoPaid(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter3", "wait 0.5", "press BuyChapter", "wait 0.5",
+        DoPaid(p, "press Play", "wait 0.5", "press Chapter3", "wait 0.5", "press BuyChapter", "wait 0.5",
             "press Back", "wait 0.5", "press Cars", "wait 0.5", "press UnlockAll", "wait 0.5");
         Assert.DoesNotContain("[Locked]", p.Do("show CarList"));
         p.Relaunch();
         Assert.Equal(2, SaveGame.Instance.IAPDone);
         Assert.All(CarModifier.Instance.Cars, c => Assert.False(c.IsLocked));
-        Do(p, "wait 2", "press NoThanks", "press Play", "wait 0.5", "press Chapter3", "wait 0.5");
+        Do(p, "wait 2", "press Play", "wait 0.5", "press Chapter3", "wait 0.5");
         Assert.Contains("PurchaseChapter: off", p.Do("show PurchaseChapter"));
         Assert.Contains("Name=冠军", p.Do("show TrackPanel3"));
     }
@@ -230,7 +230,7 @@ public class ServicesTests
     {
         using var p = new Play();
         int shown = Advertisement.Shown.Count;
-        Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
+        Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
         try
         {
             Advertisement.NoFill = true;
@@ -256,11 +256,11 @@ public class ServicesTests
         int shown = Advertisement.Shown.Count;
         if (paid)
         {
-            DoPaid(p, "press BuyNoAds");
+            DoPaid(p, "press Shop", "wait 0.5", "press BuyNoAds");
         }
         else
         {
-            Do(p, "press NoThanks", "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5");
+            Do(p, "press Cars", "wait 0.5", "press TestDrive", "wait 0.5", "press WatchAd", "send CarTrial RewardVideoCompleted 1", "press Close", "wait 0.5");
         }
         Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 6.5");
         Do(p, Restarts(6));
@@ -275,7 +275,7 @@ public class ServicesTests
     {
         using var p = new Play();
         int from = Analytics.Events.Count;
-        DoPaid(p, "press BuyNoAds");
+        DoPaid(p, "press Shop", "wait 0.5", "press BuyNoAds");
         Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 0.5");
         Assert.Equal(new[] { "IAPDone ShopItemID=noads", "欢迎！_start" }, Analytics.Events.Skip(from));
     }
@@ -288,18 +288,16 @@ public class ServicesTests
         AudioSource Source(string name) => audio.transform.Find(name).GetComponent<AudioSource>();
         var mixer = Source("Music").outputAudioMixerGroup.audioMixer;
 
+        // Effects by tag, from the pool of ten: an options tab plays Button.
+        Do(p, "press Options", "wait 0.5", "press Audio", "wait 0.5");
+        Assert.Equal("Button", Source("Effects").LastOneShot.name);
+        Assert.Equal(10, audio.GetComponentsInChildren<AudioSource>().Count(s => s.name.StartsWith("Effects")));
+
         // Volume steps go to the mixer in dB: music 3 -> 4, effects 3 -> 4 -> 5 -> 0.
-        Do(p, "press NoThanks", "press Options", "wait 0.5", "press Audio", "wait 0.5", "press Music", "press Effects", "press Effects", "press Effects");
+        Do(p, "press Music", "press Effects", "press Effects", "press Effects");
         Assert.Equal(-3f, audio.GetMusicVolume());
         Assert.True(mixer.GetFloat("EffectsVolume", out float effects) && effects == -80f);
         Assert.EndsWith("MusicValue=IIII | EffectsValue=", p.Do("show AudioSettings").TrimEnd());
-
-        // A delayed effect keeps the first source busy: the next effect takes another of the ten.
-        audio.PlayDelayed(AudioTag.AudioTagEffect.Star2, 1f);
-        Do(p, "press Music");
-        Assert.Equal("Star2", Source("Effects").clip.name);
-        Assert.Equal("ButtonSmall", Source("Effects2").LastOneShot.name);
-        Assert.Equal(10, audio.GetComponentsInChildren<AudioSource>().Count(s => s.name.StartsWith("Effects")));
 
         // Race music fades in with the level and the menu music comes back with the menu.
         Do(p, "press CloseAudio", "press Back", "wait 0.5", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 8");

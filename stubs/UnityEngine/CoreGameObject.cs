@@ -58,9 +58,9 @@ namespace UnityEngine
             return default;
         }
 
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            var all = GetComponentsInChildren<T>(false);
+            var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
         }
 

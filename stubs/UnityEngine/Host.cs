@@ -93,7 +93,13 @@ namespace UnityEngine
         }
 
         public static void ApplicationPause(bool paused) => Engine.SendToActive("OnApplicationPause", paused);
-        public static void ApplicationQuit() => Engine.SendToActive("OnApplicationQuit");
+        // Unity then tears the scenes down: OnDisable on every object, then OnDestroy.
+        public static void ApplicationQuit()
+        {
+            Engine.SendToActive("OnApplicationQuit");
+            foreach (var root in Roots) root.SetActive(false);
+            foreach (var root in Roots) Engine.DestroyNow(root);
+        }
 
         public static void Collide(GameObject target, Collider other, Vector3 relativeVelocity, Vector3 point)
         {
