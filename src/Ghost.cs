@@ -7,8 +7,9 @@ using UnityEngine;
 /// <summary>
 /// On the level root (SceneRoot adds it). Records the player car's lap as a GhostData frame every
 /// Interval seconds of lap time, keeps a record lap as the track's ghost (key "GHOST_" + scene) and
-/// replays the ghost on the same lap clock while the ghost setting is on. Text format: the lap time
-/// on the first line, then one frame a line: "x y z qx qy qz qw inGoal" (inGoal 0 or 1).
+/// replays on the same lap clock, while the ghost setting is on, the ghost GhostNetwork holds, else the
+/// track's own. Text format: the lap time on the first line, then one frame a line:
+/// "x y z qx qy qz qw inGoal" (inGoal 0 or 1).
 /// </summary>
 public class Ghost : MonoBehaviour
 {
@@ -17,6 +18,7 @@ public class Ghost : MonoBehaviour
     private CarController _car;
     private GameObject _ghostCar;
     private List<GhostData> _frames = new List<GhostData>();
+    // The track's own ghost.
     private List<GhostData> _replay;
     private float _lastLapTime;
 
@@ -63,11 +65,7 @@ public class Ghost : MonoBehaviour
             c.enabled = false;
         }
 
-        if (GhostNetwork.Instance.GhostTime > 0f)
-        {
-            SetGhostData();
-        }
-        else if (GameDataController.Exists(Key))
+        if (GameDataController.Exists(Key))
         {
             float time;
             _replay = Read(GameDataController.Load<string>(Key), out time);
@@ -87,15 +85,7 @@ public class Ghost : MonoBehaviour
 
         _frames.Add(Frame(true));
         GameDataController.Save(Write(_frames, lapTime), Key);
-        if (GhostNetwork.Instance.GhostTime <= 0f)
-        {
-            _replay = _frames;
-        }
-    }
-
-    public void SetGhostData()
-    {
-        _replay = GhostNetwork.Instance.Frames;
+        _replay = _frames;
     }
 
     private GhostData Frame(bool inGoal)
@@ -105,14 +95,15 @@ public class Ghost : MonoBehaviour
 
     private void Replay(float lapTime)
     {
+        List<GhostData> replay = GhostNetwork.Instance.Frames ?? _replay;
         int i = (int)(lapTime / Interval);
-        bool show = SettingsController.Instance.Ghost && _replay != null && i + 1 < _replay.Count && !_replay[i].inGoal;
+        bool show = SettingsController.Instance.Ghost && replay != null && i + 1 < replay.Count && !replay[i].inGoal;
         _ghostCar.SetActive(show);
         if (show)
         {
             float t = lapTime / Interval - i;
-            _ghostCar.transform.position = Vector3.Lerp(_replay[i].position, _replay[i + 1].position, t);
-            _ghostCar.transform.rotation = Quaternion.Lerp(_replay[i].rotation, _replay[i + 1].rotation, t);
+            _ghostCar.transform.position = Vector3.Lerp(replay[i].position, replay[i + 1].position, t);
+            _ghostCar.transform.rotation = Quaternion.Lerp(replay[i].rotation, replay[i + 1].rotation, t);
         }
     }
 
