@@ -22,7 +22,7 @@ public class Ghost : MonoBehaviour
     private List<GhostData> _replay;
     private float _lastLapTime;
 
-    private static string Key
+    public static string Key
     {
         get { return "GHOST_" + SceneLoader.Instance.Current.SceneName; }
     }

@@ -207,13 +207,12 @@ public class UIController : ControllerBase
     }
 
     /// <summary>
-    /// This build holds no ghost-sharing service, so sharing reports that it failed.
+    /// Shares this track's ghost (the record lap Ghost keeps for it) through GhostNetwork.
     /// </summary>
     public void ButtonSendGhost()
     {
-        MenuPopUpContainer.Instance.OpenGhostError(Application.internetReachability == NetworkReachability.NotReachable
-            ? GhostErrorPopUp.GhostError.NoInternet
-            : GhostErrorPopUp.GhostError.SendFailed);
+        GhostNetwork.Instance.SendGhost(SceneLoader.Instance.Current.SceneName,
+            GameDataController.Exists(Ghost.Key) ? GameDataController.Load<string>(Ghost.Key) : null);
     }
 
     /// <summary>
