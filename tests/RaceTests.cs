@@ -243,21 +243,55 @@ public class RaceTests
     static GameObject GhostCar => Track.Root.GetComponentsInChildren<MeshRenderer>(true).Single(r => r.name == "BodyMesh(Clone)").gameObject;
 
     [Fact]
-    public void J20_ARecordLapIsKeptAsTheGhostAndReplayed()
+    public void J20_ARecordLapIsKeptAsTheGhostReplayedSharedAndRacedOnAnotherDevice()
     {
         using var p = Race(1);
         Go(p, 2);
         Assert.False(GhostCar.activeSelf);
+        p.Do("key LeftArrow down", "wait 0.2", "key LeftArrow up");
         Until(p, () => Track.RaceOver);
         var frames = Ghost.Read(GameDataController.Load<string>("GHOST_Track01"), out float time);
         Assert.Equal(Track.LapTime, time);
         Assert.True(frames.Last().inGoal);
         Assert.InRange(frames.Last().position.z, 19.5f, 21f);
+        // The three-star lap offers to share its ghost; the link goes out through the platform's share.
+        p.Do("wait 2.5", "press SendGhost");
+        string link = AndroidJavaObject.Calls.Last().Split('(', ')')[1];
+        Assert.Matches("currentActivity.shareText\\(https://.+/\\w+\\)$", AndroidJavaObject.Calls.Last());
 
         p.Do("press Retry");
+        Go(p, 2);
+        p.Do("key LeftArrow down", "wait 0.2", "key LeftArrow up");
         Go(p, 8);
         Assert.True(GhostCar.activeSelf);
         Assert.Equal(At.z, GhostCar.transform.position.z, 0);
+        Assert.Empty(Host.Errors);
+
+        // Another device on the same ghost server opens the link and races that ghost, straight and faster.
+        using var b = new Play(0, p.Server);
+        Assert.Contains("GhostLoading: on", b.Do("press NoThanks", "send GhostNetwork GhostLinkOpened " + link, "show GhostLoading"));
+        Until(b, () => UIController.Instance != null);
+        Assert.Equal(time, GhostNetwork.Instance.GhostTime);
+        Assert.False(GameModeController.Instance.DevModeEnabled);
+        Go(b, 8);
+        Assert.True(GhostCar.activeSelf);
+        Until(b, () => Track.RaceOver);
+        Assert.Equal((Track.LapTime - time).ToString("+0.00;-0.00", System.Globalization.CultureInfo.InvariantCulture), GameObject.Find("Goal").GetComponent<TextMesh>().text);
+        Assert.Contains(string.Format("GhostVictory: on at (0.0, 0.0, -200.0) TimeDiff={0:0.00}", Track.LapTime - time), b.Do("wait 2.5", "show GhostVictory"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AGhostLinkUnknownOfflineOrOnAnUnboughtChapterStartsNoTrack()
+    {
+        using var p = new Play();
+        string link = "https://example.com/ghost/" + GhostServer.Upload("Track07", "5\n0 0 0 0 0 0 1 1\n");
+        Func<string, string> error = key => "Error=" + LocalizationLoader.Instance.GetText(key, true);
+        Assert.Contains(error("Locale.GhostInvalid"), p.Do("press NoThanks", "send GhostNetwork GhostLinkOpened https://example.com/ghost/none", "show GhostError"));
+        Assert.Contains(error("Locale.GhostNoInternet"), p.Do("net off", "send GhostNetwork GhostLinkOpened " + link, "show GhostError"));
+        Assert.Contains("PurchaseChapter: on", p.Do("net on", "send GhostNetwork GhostLinkOpened " + link, "show PurchaseChapter"));
+        Assert.False(SceneLoader.Instance.IsLoading);
+        Assert.Equal(0f, GhostNetwork.Instance.GhostTime);
         Assert.Empty(Host.Errors);
     }
 
@@ -280,6 +314,11 @@ public class RaceTests
         Assert.Contains("DevGhostBeaten: on", p.Do("show DevGhostBeaten"));
         Assert.True(Storage.DevBeaten);
         Assert.Contains("\"DevBeaten\":true", GameDataController.Load<string>("SCOREZ_Track01"));
+        // A retry no longer replays the beaten developers' ghost, only the track's own (none: 4 s stays the best).
+        SettingsController.Instance.Ghost = true;
+        p.Do("press Retry");
+        Go(p, 8);
+        Assert.False(GhostCar.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
