@@ -18,8 +18,9 @@ public class Ghost : MonoBehaviour
     private CarController _car;
     private GameObject _ghostCar;
     private List<GhostData> _frames = new List<GhostData>();
-    // The track's own ghost.
+    // The track's own ghost, and GhostNetwork's (SetGhostData) raced while GhostNetwork holds it.
     private List<GhostData> _replay;
+    private List<GhostData> _network;
     private float _lastLapTime;
 
     public static string Key
@@ -65,6 +66,10 @@ public class Ghost : MonoBehaviour
             c.enabled = false;
         }
 
+        if (GhostNetwork.Instance.GhostTime > 0f)
+        {
+            SetGhostData();
+        }
         if (GameDataController.Exists(Key))
         {
             float time;
@@ -88,6 +93,11 @@ public class Ghost : MonoBehaviour
         _replay = _frames;
     }
 
+    public void SetGhostData()
+    {
+        _network = GhostNetwork.Instance.Frames;
+    }
+
     private GhostData Frame(bool inGoal)
     {
         return new GhostData { position = _car.transform.position, rotation = _car.transform.rotation, inGoal = inGoal };
@@ -95,7 +105,7 @@ public class Ghost : MonoBehaviour
 
     private void Replay(float lapTime)
     {
-        List<GhostData> replay = GhostNetwork.Instance.Frames ?? _replay;
+        List<GhostData> replay = GhostNetwork.Instance.GhostTime > 0f ? _network : _replay;
         int i = (int)(lapTime / Interval);
         bool show = SettingsController.Instance.Ghost && replay != null && i + 1 < replay.Count && !replay[i].inGoal;
         _ghostCar.SetActive(show);

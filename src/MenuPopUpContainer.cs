@@ -562,6 +562,10 @@ public class MenuPopUpContainer : MonoBehaviour
             if (enable)
             {
                 UIController.Instance.ButtonRestart();
+                // Restart might not do anything depending on the timings
+				Ghost ghost = FindObjectOfType<Ghost>();
+				if (ghost != null)
+					ghost.SetGhostData();
             }
         }
         // Else load the track directly

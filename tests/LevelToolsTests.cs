@@ -22,6 +22,8 @@ public class LevelToolsTests
         Assert.True(GameObject.Find("Tile04").GetComponent<Rigidbody>().isKinematic);
 
         Assert.Contains("LeftLimit=-20 RightLimit=16 CamLeftLimit=-6 CamRightLimit=2", p.Do("editor Track01 CalculateLimits"));
+        // Only the level tools' steps: no other part of the game is reached from the editor command.
+        Assert.Equal("no UnlockAllCars on CarModifier\n", p.Do("editor CarModifier UnlockAllCars"));
         Assert.Equal("Cube at (0.0, -0.5, 10.0) size (12.0, 1.0, 40.0) RGBA(0.000, 0.000, 1.000, 0.250)\n", p.Do("gizmos Ground"));
         Assert.Contains("WireCube at (30.0, 1.0, 6.0) size (1.0, 1.0, 1.0)", p.Do("gizmos Cube"));
         Assert.StartsWith("Sphere at (0.0, 0.2, 1.0) radius 0.25 RGBA(0.000, 0.000, 1.000", p.Do("gizmos Gate0"));

@@ -122,6 +122,12 @@ public class MenuTests
         Assert.Equal(MenuType.TrackSelection, Menu.CurrentMenu);
         Assert.Equal(1, Menu.SelectedGroup);
         Assert.Contains("Name=雪", p.Do("show TrackPanel2"));
+
+        // The Android side's answers don't load a track, and the start refuses chapter 3's track unpaid.
+        Assert.Contains("sends no LoadLevel", p.Do("send SceneLoader LoadLevel Track07"));
+        Assert.StartsWith("scene 8 is behind the chapter 3 purchase", Runner.Boot(p.Data, 8, p.Server));
+        Assert.Null(SceneLoader.Instance.Current);
+        Assert.Null(GameObject.Find("Track07"));
     }
 
     [Fact]

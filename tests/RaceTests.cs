@@ -269,7 +269,7 @@ public class RaceTests
 
         // Another device on the same ghost server opens the link and races that ghost, straight and faster.
         using var b = new Play(0, p.Server);
-        Assert.Contains("GhostLoading: on", b.Do("press NoThanks", "send GhostNetwork GhostLinkOpened " + link, "show GhostLoading"));
+        Assert.Contains("GhostLoading: on", b.Do("send GhostNetwork GhostLinkOpened " + link, "show GhostLoading"));
         Until(b, () => UIController.Instance != null);
         Assert.Equal(time, GhostNetwork.Instance.GhostTime);
         Assert.False(GameModeController.Instance.DevModeEnabled);
@@ -287,7 +287,7 @@ public class RaceTests
         using var p = new Play();
         string link = "https://example.com/ghost/" + GhostServer.Upload("Track07", "5\n0 0 0 0 0 0 1 1\n");
         Func<string, string> error = key => "Error=" + LocalizationLoader.Instance.GetText(key, true);
-        Assert.Contains(error("Locale.GhostInvalid"), p.Do("press NoThanks", "send GhostNetwork GhostLinkOpened https://example.com/ghost/none", "show GhostError"));
+        Assert.Contains(error("Locale.GhostInvalid"), p.Do("send GhostNetwork GhostLinkOpened https://example.com/ghost/none", "show GhostError"));
         Assert.Contains(error("Locale.GhostNoInternet"), p.Do("net off", "send GhostNetwork GhostLinkOpened " + link, "show GhostError"));
         Assert.Contains("PurchaseChapter: on", p.Do("net on", "send GhostNetwork GhostLinkOpened " + link, "show PurchaseChapter"));
         Assert.False(SceneLoader.Instance.IsLoading);
