@@ -84,6 +84,11 @@ public class CustomInputController : MonoBehaviour
 
     private void Update()
     {
+        // A pop-up that closed itself without PopPanel leaves its panel on top: it is dropped first.
+        while (_panels.Count > 1 && !_panels[_panels.Count - 1].gameObject.activeInHierarchy)
+        {
+            Keep(_panels.Count - 1);
+        }
         int top = _panels.Count - 1;
         if (top < 0 || !_panels[top].gameObject.activeInHierarchy) return;
         InputButtons inputs = _panels[top].Inputs;

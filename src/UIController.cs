@@ -84,7 +84,10 @@ public class UIController : ControllerBase
         }
 
         // The on-screen stick steers with x and brakes when pulled down; it takes over only while it moves.
+        // Held to a side, it closes that side's steering prompt, as the keys do.
         Vector3 stick = Stick.InputVector();
+        if (stick.x >= 0.4f) TutorialInfo.HideTutorial(0);
+        else if (stick.x <= -0.4f) TutorialInfo.HideTutorial(1);
         if (stick != _stick)
         {
             _stick = stick;
@@ -180,10 +183,14 @@ public class UIController : ControllerBase
 
     /// <summary>
     /// Sends the car back (to the start in Challenge, else to the nearest path point); pressed is true
-    /// for the rewind button, false after a respawn.
+    /// for the rewind button, false after a respawn. Once the race is over it does nothing.
     /// </summary>
     public void RewindButton(bool pressed)
     {
+        if (TrackController.Instance.RaceOver)
+        {
+            return;
+        }
         if (pressed)
         {
             AudioController.Instance.Play(AudioTag.AudioTagEffect.Rewind);
@@ -216,7 +223,9 @@ public class UIController : ControllerBase
     }
 
     /// <summary>
-    /// The next track of the group; after the group's last track, the menu.
+    /// The next track of the group; after the group's last track, the menu. Refused as the track list
+    /// refuses it (a closed star gate after this track, this track without its first star): then the
+    /// track list, with the list's info.
     /// </summary>
     public void ButtonNextLevel()
     {
@@ -225,6 +234,16 @@ public class UIController : ControllerBase
         if (next == null)
         {
             ButtonMenu();
+            return;
+        }
+        int index = SceneLoader.Instance.GetGroupScenes(current.Group).IndexOf(current), gate = (index + 1) / 3 - 1;
+        bool gateClosed = (index + 1) % 3 == 0 && SceneLoader.Instance.Gates.Count > gate
+            && SceneLoader.Instance.Gates[gate].StarCount > SceneLoader.Instance.CalculateStarCount();
+        float best = current.Storage.GetBestTime();
+        if (gateClosed || best <= 0f || best > current.Target1)
+        {
+            ButtonMenu();
+            MenuPopUpContainer.Instance.ShowInfoPopUp(gateClosed ? "Locale.InfoMoreStars" : "Locale.InfoOneStar");
             return;
         }
 
