@@ -275,6 +275,7 @@ public static class Runner
         { "analytics", Analytics.Events }, { "unity ads", Advertisement.Shown }, { "ironsource", IronSource.Calls },
         { "haptics", TapticPlugin.TapticManager.Calls }, { "android", AndroidJavaObject.Calls }, { "urls", Host.OpenedUrls },
         { "store", AppStore.Requests }, { "game services", SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.Shown },
+        { "admob", AndroidAdMobController.Calls },
     };
 
     /// <summary>What the stand-ins recorded since the last call.</summary>

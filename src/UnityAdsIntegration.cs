@@ -37,6 +37,18 @@ public class UnityAdsIntegration : MonoBehaviour
     void Start()
     {
         StartCoroutine(InitIronAndroid());
+        AndroidAdMobController admob = Singleton<AndroidAdMobController>.Instance;
+        admob.OnInterstitialLoaded += OnInterstisialsLoaded;
+        admob.OnInterstitialOpened += OnInterstisialsOpened;
+        admob.OnInterstitialClosed += IronSourceEventsOnOnInterstitialAdClosedEvent;
+        admob.OnRewardedVideoLoaded += OnRewardsLoaded;
+        admob.OnRewardedVideoAdOpened += RewardedVideoAdOpenedEventAdmob;
+        admob.OnRewarded += OnRewarded;
+        admob.OnBannerLoaded += BannerLoaded;
+        admob.Init(InterstisialsAdUnitId, RewardedVideoAdUnitId);
+        admob.LoadInterstitialAd();
+        admob.LoadRewardedVideo();
+        _banner = admob.CreateAdBanner(BannersAdUnitId, AdBannerPosition.BOTTOM, AdBannerSize.BANNER);
     }
 
     private void OnRewarded(string arg1, int arg2)

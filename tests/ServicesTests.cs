@@ -188,20 +188,32 @@ public class ServicesTests
     }
 
     [Fact]
-    public void J18_InterstitialCountsDownOverRestartsAndRewardedVideosGrantTrialAndStar()
+    public void J18_InterstitialCountsDownOverRestartsRewardedVideosGrantTrialAndStarAndTheBannerShowsOutOfTheRace()
     {
         using var p = new Play();
+        // The (AdMob) banner shows in the menus, at a pause and at race over; not in a running race nor over the cross promo.
+        int admob = 0;
+        bool Banner() => AndroidAdMobController.Calls.Skip(admob).LastOrDefault()?.StartsWith("banner shown") == true;
+        Assert.True(Banner());
         RaceFirstTwo(p);
         int shown = Advertisement.Shown.Count, android = AndroidJavaObject.Calls.Count;
         string tries = "Tries=" + T("Locale.AdInXTries");
         string[] exitToNoAds = { "press Pause", "press Exit", "wait 1", "press Back", "wait 0.5", "press Back", "wait 0.5", "press NoAds", "wait 0.5" };
         Do(p, "press Track", "press NoThanks", "wait 3");
-        Do(p, Restarts(4));
+        Assert.False(Banner());
+        Do(p, Restart);
+        Assert.True(Banner());
+        Do(p, Restart2);
+        Do(p, Restarts(3));
         Do(p, exitToNoAds);
         Assert.Contains(string.Format(tries, 1), p.Do("show NoAdsPopup"));
         Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "press NoThanks", "wait 3", Restart, Restart2);
         Assert.Equal(new[] { "video" }, Advertisement.Shown.Skip(shown));
         Assert.Equal(1f, Time.timeScale);
+        Do(p, "wait 0.1");
+        Assert.False(Banner());
+        Do(p, "wait 10");
+        Assert.True(Banner());
         Do(p, exitToNoAds);
         Assert.Contains(string.Format(tries, 3), p.Do("show NoAdsPopup"));
 
@@ -223,34 +235,50 @@ public class ServicesTests
         Assert.Equal(3, CarModifier.Instance.CurrentCarId);
         Assert.Contains("CarName=Coupe | [Normal] | [Selected] | TimeLeft=10 min", p.Do("show CarItem(Clone) 4"));
         Assert.Contains("CarTrial: off", p.Do("show CarTrial"));
+
+        admob = AndroidAdMobController.Calls.Count;
+        p.Relaunch();
+        Assert.False(Banner());
+        Do(p, "press ClosePromo", "wait 0.5");
+        Assert.True(Banner());
     }
 
     [Fact]
-    public void InterstitialCountdownStopsAtOneWhileNoAdIsReady()
+    public void InterstitialCountdownStopsAtOneWhileNoAdIsReadyThenAdMobFillsForUnityAds()
     {
         using var p = new Play();
-        int shown = Advertisement.Shown.Count;
-        Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
+        int shown = Advertisement.Shown.Count, admob = AndroidAdMobController.Calls.Count;
+        string[] toTrack = { "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3" };
         try
         {
+            // Launched offline, AdMob loads nothing; with the network back and Unity Ads unfilled no ad is ready.
+            Do(p, "net off");
+            p.Relaunch();
+            Do(p, "net on");
             Advertisement.NoFill = true;
+            Do(p, toTrack);
             Do(p, Restarts(7));
+            Assert.Equal(1, Saved("ISShownCount"));
+            // Launched online, AdMob has an interstitial: the next restart shows it, and the race restarts after it.
+            p.Relaunch();
+            Do(p, toTrack);
+            Do(p, Restart, Restart2, "wait 0.1");
         }
         finally
         {
             Advertisement.NoFill = false;
         }
-        Assert.Equal(1, Saved("ISShownCount"));
         Assert.Equal(shown, Advertisement.Shown.Count);
-        Do(p, Restart, Restart2);
-        Assert.Equal(shown + 1, Advertisement.Shown.Count);
+        Assert.Single(AndroidAdMobController.Calls.Skip(admob), c => c.StartsWith("interstitial"));
         Assert.Equal(3, Saved("ISShownCount"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Contains("PausePanel: off", p.Do("show PausePanel"));
     }
 
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void NoInterstitialOncePaidOrDuringATrial(bool paid)
+    public void NoInterstitialOncePaidOrDuringATrialAndNoBannerOncePaid(bool paid)
     {
         using var p = new Play();
         int shown = Advertisement.Shown.Count;
@@ -268,6 +296,7 @@ public class ServicesTests
         Assert.False(GameDataController.Exists("ISShownCount"));
         Do(p, "press Pause", "press Exit", "wait 1", "press Back", "wait 0.5", "press Back", "wait 0.5", "press NoAds", "wait 0.5");
         Assert.Contains(paid ? "NoAdsPopup: off" : "TrialLeft=10 min", p.Do("show NoAdsPopup"));
+        Assert.Equal(!paid, AndroidAdMobController.Calls.Last().StartsWith("banner shown"));
     }
 
     [Fact]
