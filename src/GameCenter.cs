@@ -9,7 +9,8 @@ using UnityEngine;
 public class GameCenter : MonoBehaviour
 {
     /// <summary>
-    /// Stored when sign-in fails, so later launches do not sign in again.
+    /// Stored when sign-in fails with the network up (the player declined), so later launches do not
+    /// sign in again; an offline launch just goes without.
     /// </summary>
     public const string STORAGE_CONNECT = "GCConnect";
     private const string BoardPrefix = "B";
@@ -29,7 +30,10 @@ public class GameCenter : MonoBehaviour
         services.Connect();
         if (!services.IsConnected)
         {
-            GameDataController.Save(true, STORAGE_CONNECT);
+            if (Application.internetReachability != NetworkReachability.NotReachable)
+            {
+                GameDataController.Save(true, STORAGE_CONNECT);
+            }
             return;
         }
         GooglePlayManager.ActionAchievementsLoaded += AchievementController.Instance.AchievementsRetrieved;

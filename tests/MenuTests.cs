@@ -31,10 +31,16 @@ public class MenuTests
             p.Do("wait 2");
             Assert.True(SignedIn);
 
-            // A failed sign-in stores the connect entry; later launches skip sign-in.
+            // An offline launch goes without sign-in; the next one online signs in.
             p.Relaunch();
             p.Do("net off", "wait 2", "net on");
-            Assert.True(GameDataController.Exists(GameCenter.STORAGE_CONNECT));
+            Assert.False(SignedIn);
+            p.Relaunch();
+            p.Do("wait 2");
+            Assert.True(SignedIn);
+
+            // A declined sign-in's stored connect entry makes later launches skip sign-in.
+            GameDataController.Save(true, GameCenter.STORAGE_CONNECT);
             p.Relaunch();
             p.Do("wait 2");
             Assert.False(SignedIn);
