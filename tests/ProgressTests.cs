@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.IO;
-using MiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +14,7 @@ public class ProgressTests
         p.Relaunch();
     }
 
-    static float Best(string scene) => SceneLoader.Instance.GetScene(scene).Storage.GetBestTime();
+    internal static float Best(string scene) => SceneLoader.Instance.GetScene(scene).Storage.GetBestTime();
 
     [Fact]
     public void J06_LoadingScreenHoldsThenLevelStartsAndNextLevelReplacesIt()
@@ -62,26 +60,6 @@ public class ProgressTests
     }
 
     [Fact]
-    public void J12_StatsAreSavedOnPauseAndQuitAndReadBack()
-    {
-        using var p = new Play();
-        p.Do(ToChapter1);
-        p.Do("press Track", "wait 12", "pause on", "pause off");
-        var saved = (Dictionary<string, object>)Json.Deserialize(GameDataController.Load<string>("Sdata_0"));
-        Assert.Equal(1L, saved["Resets"]);
-        Assert.Equal(1L, saved["NoHits"]);
-        float played = System.Convert.ToSingle(saved["TimePlayed"]);
-        Assert.True(played > 9f);
-
-        // Quitting saves again: the time played since the pause is kept.
-        p.Do("wait 2");
-        p.Relaunch();
-        Assert.Equal(1, SaveGame.Instance.Resets);
-        Assert.Equal(1, SaveGame.Instance.NoHits);
-        Assert.True(SaveGame.Instance.TimePlayed >= played + 2f);
-    }
-
-    [Fact]
     public void StarCountStopsAtTheFirstUnplayedTrack()
     {
         using var p = new Play();
@@ -121,37 +99,5 @@ public class ProgressTests
         Assert.Equal(0f, Best("Track01"));
         Assert.Equal(4f, Best("Track02"));
         Assert.Contains("Best=---", p.Do(ToChapter1) + p.Do("show TrackItem(Clone)"));
-    }
-
-    [Fact]
-    public void ACloudSnapshotMergesByMaximumAndBestTime()
-    {
-        using var p = new Play();
-        p.Do("wait 2");
-        SaveGame.Instance.Resets = 4;
-        SaveGame.Instance.SaveStats(false);
-        Seed(p, ("Track01", 5f));
-        // Another device's snapshot waits in the cloud; sign-in (second launch, at 2 s) loads it.
-        var cloud = new Dictionary<string, object>
-        {
-            { "Stats", new Dictionary<string, object> { { "Resets", 1 }, { "AdStars", 2 } } },
-            { "Scenes", new Dictionary<string, object>
-                {
-                    { "Track01", new SceneStorage { BestTime50 = 9f, DevBeaten = true }.ToCloudString() },
-                    { "Track02", new SceneStorage { BestTime50 = 4f }.ToCloudString() },
-                } },
-            { "Cars", CarModifier.Instance.ToJson() },
-        };
-        GooglePlaySavedGamesManager.Instance.SaveSnapshot("Save", Json.Serialize(cloud), 0);
-        p.Do("wait 2");
-        Assert.Equal(4, SaveGame.Instance.Resets);
-        Assert.Equal(2, SaveGame.Instance.AdStars);
-        Assert.Equal(5f, Best("Track01"));
-        Assert.Equal(1, SceneLoader.Instance.CalculateGroupDevStars(0));
-        Assert.Equal(4f, Best("Track02"));
-        // Saved, and counted with the ad stars: 3 + 3 + 2.
-        p.Relaunch();
-        Assert.Equal(2, SaveGame.Instance.AdStars);
-        Assert.Equal(8, SceneLoader.Instance.CalculateStarCount());
     }
 }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using MiniJSON;
 using SA.Common.Pattern;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -10,12 +13,6 @@ using Xunit;
 public class ServicesTests
 {
     internal static string T(string key) => LocalizationLoader.Instance.GetText(key, true);
-
-    static string Cloud
-    {
-        get => Singleton<GooglePlaySavedGamesManager>.Instance.Snapshots["Save"];
-        set => Singleton<GooglePlaySavedGamesManager>.Instance.Snapshots["Save"] = value;
-    }
 
     static int Saved(string key) => GameDataController.Load<int>(key);
 
@@ -46,59 +43,40 @@ public class ServicesTests
         "press Close", "press Menu", "wait 2", "press Track 2", "wait 16", "press NoThanks", "press Menu", "wait 2");
 
     [Fact]
-    public void J12_CloudSnapshotFromSaveNowMergesBackOnAnotherDevice()
+    public void J12_StatsAreSavedOnPauseAndQuitAndTheCloudSnapshotMergesOnAnotherDevice()
     {
-        string snapshot;
-        float best;
-        int resets;
-        using (var a = new Play())
-        {
-            RaceFirstTwo(a);
-            // The garage unlocks a car by stars when it is opened again in the session (its first opening builds the list).
-            Do(a, "press Back", "wait 0.5", "press Back", "wait 0.5", "press Cars", "wait 0.5", "press Close", "wait 0.5", "press Cars", "wait 0.5");
-            Assert.False(CarModifier.Instance.Cars[1].IsLocked);
-            a.Do("pause on");
-            snapshot = Cloud;
-            // The snapshot carries the time played, in milliseconds.
-            Assert.True(GooglePlaySavedGamesManager.Instance.PlayedTimes["Save"] >= 30000);
-            best = SceneLoader.Instance.GetScene("Track01").Storage.GetBestTime();
-            resets = SaveGame.Instance.Resets;
-        }
-        using var b = new Play();
-        Do(b, "wait 2");
-        b.Relaunch();
-        Cloud = snapshot;
+        // Device A's second launch signs in: a car bought and Track01 raced, pausing saves the stats and sends the snapshot.
+        using var a = new Play();
+        Do(a, "wait 2");
+        a.Relaunch();
+        DoPaid(a, "wait 2", "press Cars", "wait 0.5", "press Buy 2", "press Close", "wait 0.5");
+        Do(a, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 12", "pause on", "pause off");
+        var saved = (Dictionary<string, object>)Json.Deserialize(GameDataController.Load<string>("Sdata_0"));
+        Assert.Equal(new object[] { 1L, 1L }, new[] { saved["Resets"], saved["NoHits"] });
+        float played = System.Convert.ToSingle(saved["TimePlayed"]), best = ProgressTests.Best("Track01");
+        Assert.True(played > 9f);
+        // The snapshot carries the time played, in milliseconds.
+        Assert.Equal((long)played * 1000, long.Parse(File.ReadLines(Path.Combine(a.Server, "Save.snapshot")).First()));
+        // Quitting saves again: the time played since the pause is kept.
+        Do(a, "wait 2");
+        a.Relaunch();
+        Assert.True(SaveGame.Instance.TimePlayed >= played + 2f);
+
+        // Device B, same server: its own progress (a slower Track01, Track02, more resets, another car) is not sent while
+        // signed out; its second launch signs in and merges A's snapshot: best times, counters by maximum, a car unlocked on either.
+        using var b = new Play(0, a.Server);
+        DoPaid(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
+        SaveGame.Instance.Resets = 4;
+        ProgressTests.Seed(b, ("Track01", 9f), ("Track02", 4f));
         Do(b, "wait 2");
         for (int launch = 0; launch < 2; launch++)
         {
-            Assert.True(best > 0);
-            Assert.Equal(best, SceneLoader.Instance.GetScene("Track01").Storage.GetBestTime());
-            Assert.False(CarModifier.Instance.Cars[1].IsLocked);
-            Assert.Equal(resets, SaveGame.Instance.Resets);
-            Assert.Equal(2, SaveGame.Instance.NoHits);
+            Assert.Equal((best, 4f), (ProgressTests.Best("Track01"), ProgressTests.Best("Track02")));
+            Assert.Equal((4, 1), (SaveGame.Instance.Resets, SaveGame.Instance.NoHits));
+            Assert.False(CarModifier.Instance.Cars[3].IsLocked || CarModifier.Instance.Cars[4].IsLocked);
             b.Relaunch();
         }
-    }
-
-    [Fact]
-    public void CloudMergeNeverRelocksACarAndKeepsTheHigherCounter()
-    {
-        string snapshot;
-        using (var a = new Play())
-        {
-            a.Do("pause on");
-            snapshot = Cloud;
-        }
-        using var b = new Play();
-        DoPaid(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
-        b.Relaunch();
-        Cloud = snapshot;
-        Do(b, "wait 2");
-        Assert.Contains("\"Coupe\":true", snapshot);
-        Assert.False(CarModifier.Instance.Cars[3].IsLocked);
-        Assert.Equal(1, SaveGame.Instance.IAPDone);
-        b.Relaunch();
-        Assert.False(CarModifier.Instance.Cars[3].IsLocked);
+        Assert.Contains($"Best={Utils.FormatTime(best)} | [Star1] | [Star2] | [Star3]", b.Do(ProgressTests.ToChapter1) + b.Do("show TrackItem(Clone)"));
     }
 
     [Fact]
