@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using MiniJSON;
 using SA.Common.Pattern;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -10,12 +13,6 @@ using Xunit;
 public class ServicesTests
 {
     internal static string T(string key) => LocalizationLoader.Instance.GetText(key, true);
-
-    static string Cloud
-    {
-        get => Singleton<GooglePlaySavedGamesManager>.Instance.Snapshots["Save"];
-        set => Singleton<GooglePlaySavedGamesManager>.Instance.Snapshots["Save"] = value;
-    }
 
     static int Saved(string key) => GameDataController.Load<int>(key);
 
@@ -46,59 +43,40 @@ public class ServicesTests
         "press Close", "press Menu", "wait 2", "press Track 2", "wait 16", "press NoThanks", "press Menu", "wait 2");
 
     [Fact]
-    public void J12_CloudSnapshotFromSaveNowMergesBackOnAnotherDevice()
+    public void J12_StatsAreSavedOnPauseAndQuitAndTheCloudSnapshotMergesOnAnotherDevice()
     {
-        string snapshot;
-        float best;
-        int resets;
-        using (var a = new Play())
-        {
-            RaceFirstTwo(a);
-            // The garage unlocks a car by stars when it is opened again in the session (its first opening builds the list).
-            Do(a, "press Back", "wait 0.5", "press Back", "wait 0.5", "press Cars", "wait 0.5", "press Close", "wait 0.5", "press Cars", "wait 0.5");
-            Assert.False(CarModifier.Instance.Cars[1].IsLocked);
-            a.Do("pause on");
-            snapshot = Cloud;
-            // The snapshot carries the time played, in milliseconds.
-            Assert.True(GooglePlaySavedGamesManager.Instance.PlayedTimes["Save"] >= 30000);
-            best = SceneLoader.Instance.GetScene("Track01").Storage.GetBestTime();
-            resets = SaveGame.Instance.Resets;
-        }
-        using var b = new Play();
-        Do(b, "wait 2");
-        b.Relaunch();
-        Cloud = snapshot;
+        // Device A's second launch signs in: a car bought and Track01 raced, pausing saves the stats and sends the snapshot.
+        using var a = new Play();
+        Do(a, "wait 2");
+        a.Relaunch();
+        DoPaid(a, "wait 2", "press Cars", "wait 0.5", "press Buy 2", "press Close", "wait 0.5");
+        Do(a, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 12", "pause on", "pause off");
+        var saved = (Dictionary<string, object>)Json.Deserialize(GameDataController.Load<string>("Sdata_0"));
+        Assert.Equal(new object[] { 1L, 1L }, new[] { saved["Resets"], saved["NoHits"] });
+        float played = System.Convert.ToSingle(saved["TimePlayed"]), best = ProgressTests.Best("Track01");
+        Assert.True(played > 9f);
+        // The snapshot carries the time played, in milliseconds.
+        Assert.Equal((long)played * 1000, long.Parse(File.ReadLines(Path.Combine(a.Server, "Save.snapshot")).First()));
+        // Quitting saves again: the time played since the pause is kept.
+        Do(a, "wait 2");
+        a.Relaunch();
+        Assert.True(SaveGame.Instance.TimePlayed >= played + 2f);
+
+        // Device B, same server: its own progress (a slower Track01, Track02, more resets, another car) is not sent while
+        // signed out; its second launch signs in and merges A's snapshot: best times, counters by maximum, a car unlocked on either.
+        using var b = new Play(0, a.Server);
+        DoPaid(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
+        SaveGame.Instance.Resets = 4;
+        ProgressTests.Seed(b, ("Track01", 9f), ("Track02", 4f));
         Do(b, "wait 2");
         for (int launch = 0; launch < 2; launch++)
         {
-            Assert.True(best > 0);
-            Assert.Equal(best, SceneLoader.Instance.GetScene("Track01").Storage.GetBestTime());
-            Assert.False(CarModifier.Instance.Cars[1].IsLocked);
-            Assert.Equal(resets, SaveGame.Instance.Resets);
-            Assert.Equal(2, SaveGame.Instance.NoHits);
+            Assert.Equal((best, 4f), (ProgressTests.Best("Track01"), ProgressTests.Best("Track02")));
+            Assert.Equal((4, 1), (SaveGame.Instance.Resets, SaveGame.Instance.NoHits));
+            Assert.False(CarModifier.Instance.Cars[3].IsLocked || CarModifier.Instance.Cars[4].IsLocked);
             b.Relaunch();
         }
-    }
-
-    [Fact]
-    public void CloudMergeNeverRelocksACarAndKeepsTheHigherCounter()
-    {
-        string snapshot;
-        using (var a = new Play())
-        {
-            a.Do("pause on");
-            snapshot = Cloud;
-        }
-        using var b = new Play();
-        DoPaid(b, "wait 2", "press Cars", "wait 0.5", "press Buy");
-        b.Relaunch();
-        Cloud = snapshot;
-        Do(b, "wait 2");
-        Assert.Contains("\"Coupe\":true", snapshot);
-        Assert.False(CarModifier.Instance.Cars[3].IsLocked);
-        Assert.Equal(1, SaveGame.Instance.IAPDone);
-        b.Relaunch();
-        Assert.False(CarModifier.Instance.Cars[3].IsLocked);
+        Assert.Contains($"Best={Utils.FormatTime(best)} | [Star1] | [Star2] | [Star3]", b.Do(ProgressTests.ToChapter1) + b.Do("show TrackItem(Clone)"));
     }
 
     [Fact]
@@ -188,20 +166,32 @@ public class ServicesTests
     }
 
     [Fact]
-    public void J18_InterstitialCountsDownOverRestartsAndRewardedVideosGrantTrialAndStar()
+    public void J18_InterstitialCountsDownOverRestartsRewardedVideosGrantTrialAndStarAndTheBannerShowsOutOfTheRace()
     {
         using var p = new Play();
+        // The (AdMob) banner shows in the menus, at a pause and at race over; not in a running race nor over the cross promo.
+        int admob = 0;
+        bool Banner() => AndroidAdMobController.Calls.Skip(admob).LastOrDefault()?.StartsWith("banner shown") == true;
+        Assert.True(Banner());
         RaceFirstTwo(p);
         int shown = Advertisement.Shown.Count, android = AndroidJavaObject.Calls.Count;
         string tries = "Tries=" + T("Locale.AdInXTries");
         string[] exitToNoAds = { "press Pause", "press Exit", "wait 1", "press Back", "wait 0.5", "press Back", "wait 0.5", "press NoAds", "wait 0.5" };
         Do(p, "press Track", "press NoThanks", "wait 3");
-        Do(p, Restarts(4));
+        Assert.False(Banner());
+        Do(p, Restart);
+        Assert.True(Banner());
+        Do(p, Restart2);
+        Do(p, Restarts(3));
         Do(p, exitToNoAds);
         Assert.Contains(string.Format(tries, 1), p.Do("show NoAdsPopup"));
         Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "press NoThanks", "wait 3", Restart, Restart2);
         Assert.Equal(new[] { "video" }, Advertisement.Shown.Skip(shown));
         Assert.Equal(1f, Time.timeScale);
+        Do(p, "wait 0.1");
+        Assert.False(Banner());
+        Do(p, "wait 10");
+        Assert.True(Banner());
         Do(p, exitToNoAds);
         Assert.Contains(string.Format(tries, 3), p.Do("show NoAdsPopup"));
 
@@ -223,34 +213,50 @@ public class ServicesTests
         Assert.Equal(3, CarModifier.Instance.CurrentCarId);
         Assert.Contains("CarName=Coupe | [Normal] | [Selected] | TimeLeft=10 min", p.Do("show CarItem(Clone) 4"));
         Assert.Contains("CarTrial: off", p.Do("show CarTrial"));
+
+        admob = AndroidAdMobController.Calls.Count;
+        p.Relaunch();
+        Assert.False(Banner());
+        Do(p, "press ClosePromo", "wait 0.5");
+        Assert.True(Banner());
     }
 
     [Fact]
-    public void InterstitialCountdownStopsAtOneWhileNoAdIsReady()
+    public void InterstitialCountdownStopsAtOneWhileNoAdIsReadyThenAdMobFillsForUnityAds()
     {
         using var p = new Play();
-        int shown = Advertisement.Shown.Count;
-        Do(p, "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3");
+        int shown = Advertisement.Shown.Count, admob = AndroidAdMobController.Calls.Count;
+        string[] toTrack = { "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track", "wait 3" };
         try
         {
+            // Launched offline, AdMob loads nothing; with the network back and Unity Ads unfilled no ad is ready.
+            Do(p, "net off");
+            p.Relaunch();
+            Do(p, "net on");
             Advertisement.NoFill = true;
+            Do(p, toTrack);
             Do(p, Restarts(7));
+            Assert.Equal(1, Saved("ISShownCount"));
+            // Launched online, AdMob has an interstitial: the next restart shows it, and the race restarts after it.
+            p.Relaunch();
+            Do(p, toTrack);
+            Do(p, Restart, Restart2, "wait 0.1");
         }
         finally
         {
             Advertisement.NoFill = false;
         }
-        Assert.Equal(1, Saved("ISShownCount"));
         Assert.Equal(shown, Advertisement.Shown.Count);
-        Do(p, Restart, Restart2);
-        Assert.Equal(shown + 1, Advertisement.Shown.Count);
+        Assert.Single(AndroidAdMobController.Calls.Skip(admob), c => c.StartsWith("interstitial"));
         Assert.Equal(3, Saved("ISShownCount"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Contains("PausePanel: off", p.Do("show PausePanel"));
     }
 
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void NoInterstitialOncePaidOrDuringATrial(bool paid)
+    public void NoInterstitialOncePaidOrDuringATrialAndNoBannerOncePaid(bool paid)
     {
         using var p = new Play();
         int shown = Advertisement.Shown.Count;
@@ -268,6 +274,7 @@ public class ServicesTests
         Assert.False(GameDataController.Exists("ISShownCount"));
         Do(p, "press Pause", "press Exit", "wait 1", "press Back", "wait 0.5", "press Back", "wait 0.5", "press NoAds", "wait 0.5");
         Assert.Contains(paid ? "NoAdsPopup: off" : "TrialLeft=10 min", p.Do("show NoAdsPopup"));
+        Assert.Equal(!paid, AndroidAdMobController.Calls.Last().StartsWith("banner shown"));
     }
 
     [Fact]
