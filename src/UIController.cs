@@ -223,9 +223,8 @@ public class UIController : ControllerBase
     }
 
     /// <summary>
-    /// The next track of the group; after the group's last track, the menu. Refused as the track list
-    /// refuses it (a closed star gate after this track, this track without its first star): then the
-    /// track list, with the list's info.
+    /// The next track of the group; after the group's last track, the menu. Behind a closed star gate
+    /// (on this track) it is refused as the track list refuses it: back to the list, with its info.
     /// </summary>
     public void ButtonNextLevel()
     {
@@ -237,13 +236,11 @@ public class UIController : ControllerBase
             return;
         }
         int index = SceneLoader.Instance.GetGroupScenes(current.Group).IndexOf(current), gate = (index + 1) / 3 - 1;
-        bool gateClosed = (index + 1) % 3 == 0 && SceneLoader.Instance.Gates.Count > gate
-            && SceneLoader.Instance.Gates[gate].StarCount > SceneLoader.Instance.CalculateStarCount();
-        float best = current.Storage.GetBestTime();
-        if (gateClosed || best <= 0f || best > current.Target1)
+        if ((index + 1) % 3 == 0 && SceneLoader.Instance.Gates.Count > gate
+            && SceneLoader.Instance.Gates[gate].StarCount > SceneLoader.Instance.CalculateStarCount())
         {
             ButtonMenu();
-            MenuPopUpContainer.Instance.ShowInfoPopUp(gateClosed ? "Locale.InfoMoreStars" : "Locale.InfoOneStar");
+            MenuPopUpContainer.Instance.ShowInfoPopUp("Locale.InfoMoreStars");
             return;
         }
 

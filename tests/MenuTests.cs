@@ -89,6 +89,9 @@ public class MenuTests
         // The track list goes only after its off animation (a coroutine waiting 0.15 s).
         Assert.Contains("Track 4", p.Do("press Back", "list"));
         Assert.Equal("Back Chapter1 Chapter2 Chapter3", p.Do("wait 0.3", "list").Trim());
+        // A pop-up that closes itself (an unpaid chapter purchase) hands the pad back to the panel below it.
+        p.Do("press Chapter3", "wait 0.3", "press BuyChapter", "wait 3", "button Cancel down", "button Cancel up", "wait 0.3");
+        Assert.Equal(MenuType.Main, Menu.CurrentMenu);
         Assert.Empty(Host.Errors);
     }
 

@@ -72,6 +72,9 @@ public class RaceTests
         Assert.Equal(lap, Storage.GetBestTime());
         Assert.True(Storage.NoHit);
         Assert.Equal(1, SaveGame.Instance.NoHits);
+        // Once the race is over, the rewind button does nothing: no second lap through the goal.
+        p.Do("press Rewind", "wait 8");
+        Assert.Equal((lap, lap), (Track.LapTime, Storage.GetBestTime()));
         Assert.Empty(Host.Errors);
     }
 
@@ -141,7 +144,8 @@ public class RaceTests
         Go(p);
         Until(p, () => Time.timeScale < 1);
         Assert.Contains("Tutorial: on at (0.0, 0.0, 0.0) SteerRight=Steer right!", p.Do("show Tutorial"));
-        p.Do("key RightArrow down", "key RightArrow up");
+        // The on-screen stick held right closes it, as the key does.
+        p.Do("drag 100 0", "release");
         Assert.Equal(1f, Time.timeScale);
         Until(p, () => At.z > 5.5f);
         float before = Car.GetComponent<Rigidbody>().velocity.magnitude;
@@ -151,8 +155,18 @@ public class RaceTests
         Assert.True(boosted > before + 0.3f && boosted > Car.GetComponent<Rigidbody>().velocity.magnitude + 0.1f);
         Assert.True(AchievementController.Instance.Achievements.Single(a => a.Description == "Achievement.HeliHopper").Achieved);
 
+        // With chapter 1 down to 5 stars, the gate after this track is closed: Next goes back to the track list.
+        Until(p, () => Track.RaceOver);
+        SceneLoader.Instance.SaveSceneStorage("Track01", new SceneStorage { BestTime50 = 7f });
+        SceneLoader.Instance.SaveSceneStorage("Track02", new SceneStorage { BestTime50 = 5.9f });
+        string info = p.Do("wait 2.5", "press Next", "wait 0.5", "show Info", "show TrackPanel1");
+        Assert.Contains("InfoText=" + LocalizationLoader.Instance.GetText("Locale.InfoMoreStars", true), info);
+        Assert.Contains("TrackPanel1: on", info);
+        Assert.Null(UIController.Instance);
+
         // Second run: steered into the kill zone, the car dies and the race restarts.
-        p.Do("press Rewind");
+        p.Do("wait 2.5", "press Track 3", "press NoThanks");
+        Until(p, () => UIController.Instance != null);
         Go(p, 4);
         p.Do("key RightArrow down", "wait 0.5", "key RightArrow up");
         Until(p, () => UIController.Instance.Rewind);
