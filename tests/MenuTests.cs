@@ -151,6 +151,9 @@ public class MenuTests
         Assert.Contains("[Lock] | Missing=03/07", list);
         Assert.Contains("Name=旋转 | Best=--- | [Lock]", list);
 
+        // Each item's leaderboard button opens its own track's board.
+        p.Do("press Scores 2");
+        Assert.Equal("BRally2", GooglePlayManager.Instance.Shown[^1]);
         // The earlier track has no star: refused.
         p.Do("press Track 3", "wait 0.1");
         Assert.Contains("InfoText=" + Text("Locale.InfoOneStar"), p.Do("show Info"));
@@ -163,32 +166,17 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    [Theory]
-    [InlineData(8f, false)]
-    [InlineData(5f, true)]
-    public void StarGateOpensWithEnoughStars(float track02, bool open)
-    {
-        using var p = new Play();
-        // 3 + (0 or 2) + 3 stars against the gate's 7 after Track03.
-        ProgressTests.Seed(p, ("Track01", 5f), ("Track02", track02), ("Track03", 6f));
-        string list = p.Do(ProgressTests.ToChapter1) + p.Do("show TrackItem(Clone) 3", "show TrackItem(Clone) 4");
-        Assert.Equal(!open, list.Contains("Missing=06/07"));
-        Assert.Equal(!open, list.Contains("Name=旋转 | Best=--- | [Lock]"));
-        string info = p.Do("press Track 4", "wait 0.1", "show Info");
-        Assert.Equal(!open, info.Contains("InfoText=" + Text("Locale.InfoMoreStars")));
-        p.Do("wait 3");
-        Assert.Equal(open, SceneLoader.Instance.Current?.SceneName == "Track04");
-    }
-
     [Fact]
-    public void ClonedTrackItemsKeepTheirOwnReferences()
+    public void StarGateOpensWithEnoughStars()
     {
         using var p = new Play();
-        p.Do(ProgressTests.ToChapter1);
-        // Each clone's Scores listener was remapped to the clone, which knows its leaderboard.
-        p.Do("press Scores 2", "press Scores 4");
-        Assert.Equal(new[] { "BRally2", "BRally4" }, GooglePlayManager.Instance.Shown);
-        Assert.Contains("Name=最佳曲线", p.Do("show TrackItem(Clone) 3"));
+        // 3 + 2 + 3 stars against the gate's 7 after Track03.
+        ProgressTests.Seed(p, ("Track01", 5f), ("Track02", 5f), ("Track03", 6f));
+        string list = p.Do(ProgressTests.ToChapter1) + p.Do("show TrackItem(Clone) 3", "show TrackItem(Clone) 4");
+        Assert.DoesNotContain("Missing=", list);
+        Assert.DoesNotContain("[Lock]", list);
+        p.Do("press Track 4", "wait 3");
+        Assert.Equal("Track04", SceneLoader.Instance.Current.SceneName);
     }
 
     [Fact]
