@@ -15,7 +15,7 @@ public static class Scenes
 {
     public const int CarLayer = 8, GroundLayer = 9, TileLayer = 10;
 
-    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins. Track08 is a practice track, Track09 a race against an AI car (chapter 2, after Track06).</summary>
+    /// <summary>Scene, shown name, chapter, length, targets (seconds), coins. Track08 is a practice track, Track09 a race against an AI car; neither earns a star, so each is the last of its chapter.</summary>
     public static readonly (string Name, string Visible, int Group, float Length, float T1, float T2, float T3, int Coins)[] Tracks =
     {
         ("Track01", "Welcome!", 0, 20, 7.5f, 6.5f, 5.5f, 0),
@@ -26,7 +26,7 @@ public static class Scenes
         ("Track06", "Ice", 1, 28, 10, 9, 7.8f, 0),
         ("Track07", "Champion", 2, 28, 10, 9, 7.8f, 0),
         ("Track08", "Train", 1, 20, 7.5f, 6.5f, 5.5f, 0),
-        ("Track09", "Angle", 1, 20, 7.5f, 6.5f, 5.5f, 0),
+        ("Track09", "Angle", 0, 20, 7.5f, 6.5f, 5.5f, 0),
     };
 
     static readonly string[] CarNames = { "Rally", "Buggy", "Truck", "Coupe", "Van" };

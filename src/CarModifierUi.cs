@@ -228,6 +228,7 @@ public class CarModifierUi : MonoBehaviour
 	public void PurchaseCar(int index)
 	{
 		AudioController.Instance.Play(AudioTag.AudioTagEffect.LevelUnlock);
+		OnEnable();
 	}
 
 	/// <summary>

@@ -76,8 +76,8 @@ public class GameCenter : MonoBehaviour
             return;
         }
         _ranks[board] = rank;
-        MenuTrackScrollList list = FindObjectOfType<MenuTrackScrollList>();
-        if (list != null)
+        // The track lists are hidden while ranks load (sign-in, race over): each gets the rank all the same.
+        foreach (MenuTrackScrollList list in Resources.FindObjectsOfTypeAll<MenuTrackScrollList>())
         {
             list.UpdateRanks(rank, boardId);
         }

@@ -76,7 +76,8 @@ public class GhostNetwork : MonoBehaviour
         MenuPopUpContainer.Instance.GhostLoadingPopup.Close();
         string track;
         string data = GhostServer.Download(id, out track);
-        if (data == null)
+        // A ghost of a track the game doesn't have doesn't read either.
+        if (data == null || SceneLoader.Instance.GetScene(track) == null)
         {
             OpenError(GhostErrorPopUp.GhostError.Invalid);
             yield break;

@@ -374,9 +374,10 @@ public class MenuPopUpContainer : MonoBehaviour
         AudioController.Instance.Play(AudioTag.AudioTagEffect.Star1);
 
         InfoPopUp.transform.parent.gameObject.SetActive(true);
-        // The frame delta is sampled once and reused for every frame. The 2 s hold and 0.3 s fade
-        // are therefore counted in multiples of the first frame's delta, not in real time.
-        float delta = Time.deltaTime;
+        // The unscaled frame delta is sampled once and reused for every frame, so the toast also
+        // ends while the game is paused. The 2 s hold and 0.3 s fade are counted in multiples of
+        // the first frame's delta, not in real time.
+        float delta = Time.unscaledDeltaTime;
         float timer = 0f;
         while (timer <= 2f)
         {

@@ -50,6 +50,11 @@ public class UIController : ControllerBase
         // A ghost raced on this level is not raced on the next one.
         GhostNetwork.Instance.ClearGhost();
         GameModeController.Instance.DevModeEnabled = false;
+        // A prompt still open goes with its level.
+        for (int i = 0; i < TutorialInfo.TutorialChilds.Count; i++)
+        {
+            TutorialInfo.HideTutorial(i);
+        }
         // The level being left stops at once; its root is destroyed at the end of the frame.
         if (TrackController.Instance != null) TrackController.Instance.Root.gameObject.SetActive(false);
     }
@@ -178,7 +183,8 @@ public class UIController : ControllerBase
     public void Resume()
     {
         PausePopUp.gameObject.SetActive(false);
-        Time.timeScale = 1f;
+        // An open prompt keeps its slow time.
+        Time.timeScale = TutorialInfo.gameObject.activeSelf && TutorialInfo.TutorialChilds.Exists(c => c.activeSelf) ? 0.1f : 1f;
     }
 
     /// <summary>

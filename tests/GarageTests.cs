@@ -80,8 +80,9 @@ public class GarageTests
     public void OnlyAnOwnedCarIsKeptAsTheSelectedCarAcrossLaunches()
     {
         using var p = new Play();
+        // The bought car is unlocked in the garage at once.
         DoPaid(p, "press Cars", "wait 0.5", "press Buy");
-        Do(p, "press Close", "wait 0.5", "press Cars", "wait 0.5", "press Select", "wait 0.5");
+        Do(p, "press Select", "wait 0.5");
         Assert.Contains("CarName=Coupe", p.Do("show Garage"));
         Do(p, "press TestDrive", "wait 0.5", "press WatchAd", TestDrive, "wait 0.5");
         Assert.Equal(4, CarModifier.Instance.CurrentCarId);

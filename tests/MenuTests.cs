@@ -259,8 +259,8 @@ public class MenuTests
     public void J19_PopUpsShowOneToastAtATimeAndTheCameraGoesOffWhenNoneIsOpen()
     {
         using var p = new Play();
-        // Chapter 1 up to its last track played (one star each) except Track01.
-        ProgressTests.Seed(p, ("Track02", 5.9f), ("Track03", 8.9f), ("Track04", 7.4f));
+        // Chapter 1 up to Track04 played (one star each) except Track01, and chapter 3's track.
+        ProgressTests.Seed(p, ("Track02", 5.9f), ("Track03", 8.9f), ("Track04", 7.4f), ("Track07", 9.9f));
         var pops = MenuPopUpContainer.Instance;
         // Not played yet: no no-ads pop-up at launch.
         Assert.Contains("NoAdsPopup: off", p.Do("show NoAdsPopup"));
@@ -274,9 +274,9 @@ public class MenuTests
         Assert.Contains("Info: off", p.Do("show Info"));
         Assert.False(pops.PopUpCamera.enabled);
 
-        // A race, then back to the list: its last track has a star, so the game-end flag is set once.
+        // A race, then back to the list: its last track, the Racing one, earns no star, so no game-end flag.
         p.Do("press Track", "wait 12", "press Menu", "wait 1");
-        Assert.True(GameDataController.Exists("GEND"));
+        Assert.False(GameDataController.Exists("GEND"));
         p.Do("press Back", "wait 0.3", "press Back", "wait 0.3", "press NoAds", "wait 0.1");
         Assert.Contains("Tries=" + string.Format(Text("Locale.AdInXTries"), 5), p.Do("show NoAdsPopup"));
         Assert.True(pops.PopUpCamera.enabled);
@@ -289,6 +289,10 @@ public class MenuTests
         Assert.Contains("NoAdsPopup: on at (0.0, 0.0, -200.0) Tries=" + string.Format(Text("Locale.AdInXTries"), 5), p.Do("show NoAdsPopup"));
         Assert.Contains("Price=$1.99", p.Do("show NoAdsPopup"));
         Assert.Contains("NoAdsPopup: off", p.Do("wait 2.2", "show NoAdsPopup"));
+
+        // Chapter 3 bought: its list ends on a track with a star, which sets the game-end flag.
+        ServicesTests.DoPaid(p, "press Play", "wait 0.3", "press Chapter3", "wait 0.3", "press BuyChapter", "wait 0.3", "press Chapter3", "wait 0.3");
+        Assert.True(GameDataController.Exists("GEND"));
     }
 
     [Fact]

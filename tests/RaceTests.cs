@@ -97,9 +97,8 @@ public class RaceTests
     [Fact]
     public void ARaceShowsTheRaceHudAndTheAICarSteersForTheGates()
     {
-        // Track09, a race against an AI car beside the player, started on its own (scene index 10).
-        using var p = new Play(10);
-        Until(p, () => UIController.Instance != null);
+        // Track09, a race against an AI car beside the player, the last of chapter 1.
+        using var p = Race(5);
         Assert.Contains("RaceHud: on", p.Do("show RaceHud"));
         Assert.Contains("Practice: off", p.Do("show Practice"));
         var ai = GameObject.Find("AICar").GetComponent<CarAI>();
@@ -144,6 +143,9 @@ public class RaceTests
         Go(p);
         Until(p, () => Time.timeScale < 1);
         Assert.Contains("Tutorial: on at (0.0, 0.0, 0.0) SteerRight=Steer right!", p.Do("show Tutorial"));
+        // A pause leaves it open, and Resume goes back to its slow time.
+        p.Do("press Pause", "press Resume");
+        Assert.Equal(0.1f, Time.timeScale);
         // The on-screen stick held right closes it, as the key does.
         p.Do("drag 100 0", "release");
         Assert.Equal(1f, Time.timeScale);
@@ -292,6 +294,10 @@ public class RaceTests
         Until(b, () => Track.RaceOver);
         Assert.Equal((Track.LapTime - time).ToString("+0.00;-0.00", System.Globalization.CultureInfo.InvariantCulture), GameObject.Find("Goal").GetComponent<TextMesh>().text);
         Assert.Contains(string.Format("GhostVictory: on at (0.0, 0.0, -200.0) TimeDiff={0:0.00}", Track.LapTime - time), b.Do("wait 2.5", "show GhostVictory"));
+        // A ghost of a track the game doesn't have doesn't read, and the level is not left.
+        string unknown = "https://example.com/ghost/" + GhostServer.Upload("Track99", "5\n0 0 0 0 0 0 1 1\n");
+        Assert.Contains("Error=" + LocalizationLoader.Instance.GetText("Locale.GhostInvalid", true), b.Do("send GhostNetwork GhostLinkOpened " + unknown, "wait 0.1", "show GhostError"));
+        Assert.NotNull(UIController.Instance);
         Assert.Empty(Host.Errors);
     }
 

@@ -91,7 +91,10 @@ public class ServicesTests
         // The second launch signs in; the zone on Track03 gives its achievement, kept and sent to the platform.
         p.Relaunch();
         Do(p, "wait 2", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press Track 3", "wait 7",
-            "key RightArrow down", "key RightArrow up", "wait 6", "press Menu", "wait 1", "press Back", "wait 0.5", "press Back", "wait 0.5", "press Achievements", "wait 0.5");
+            "key RightArrow down", "key RightArrow up", "wait 6", "press Menu", "wait 1");
+        // The rank loaded at race over reaches the track list.
+        Assert.Contains("Rank=#1", p.Do("show TrackItem(Clone) 3"));
+        Do(p, "press Back", "wait 0.5", "press Back", "wait 0.5", "press Achievements", "wait 0.5");
         Assert.Contains(Singleton<GooglePlayManager>.Instance.Achievements, a => a.Id == "ACHIEVEMENT_ID_08" && a.State == GPAchievementState.STATE_UNLOCKED);
         Assert.Contains("Progress=5/5 | [Unlocked]", p.Do("show AchievementItem(Clone) 1"));
         Assert.Matches(@"Progress=[1-9]\d*/15 \| \[Locked\]", p.Do("show AchievementItem(Clone) 2"));
@@ -137,6 +140,8 @@ public class ServicesTests
             Assert.Contains("NoInternet: on at (0.0, 0.0, -200.0) Price=$1.99", p.Do("show NoInternet"));
             Assert.Equal(0f, Time.timeScale);
             Assert.Contains(failed, Buy(p, "BuyNoAds"));
+            // The toast ends while the game stands still.
+            Assert.Contains("Info: off", p.Do("show Info"));
         }
         finally
         {

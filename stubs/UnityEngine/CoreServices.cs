@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -93,6 +94,10 @@ namespace UnityEngine
             }
             return null;
         }
+
+        /// <summary>Every live object of the type, active or not (no assets here).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
+            Engine.Objects.Where(go => go.Live).SelectMany(go => go._components).OfType<T>().ToArray();
     }
 
     public static class Random
