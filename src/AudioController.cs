@@ -118,7 +118,7 @@ public class AudioController : MonoBehaviour
 
     public void SetAudioOn(bool enable)
     {
-        Disabled = enable;
+        Disabled = !enable;
     }
 
     public void SwitchMusics(bool toMenu)

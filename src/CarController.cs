@@ -558,7 +558,7 @@ public class CarController : MonoBehaviour
 					_jumpForceVector.y = _jumpForce;
 					rb.AddForce(_jumpForceVector);
 					_jumping = true;
-					rb.centerOfMass = Vector3.Lerp(com, (isSmall ? 0.5f : 1f) * JumpCom, vdt * 10f);
+					rb.centerOfMass = Vector3.Lerp(rb.centerOfMass, (isSmall ? 0.5f : 1f) * JumpCom, vdt * 10f);
 				}
 				else if (_jumping)
 				{
@@ -877,7 +877,7 @@ public class CarController : MonoBehaviour
 						}
 						//InDerapage
 					}
-					else if (tmpAngle[0] > sign * 10)
+					else if (tmpAngle[0] * sign > 10)
 					{
 						_skidTimer += fdt;
 					}

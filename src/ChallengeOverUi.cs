@@ -219,9 +219,7 @@ public class ChallengeOverUi : MonoBehaviour
 
 	private IEnumerator WaitAndEnable()
 	{
-		// The step is sampled once at start, so every wait adds the same first-frame delta rather
-		// than real elapsed time.
-		float num = Time.unscaledDeltaTime;
+		// Every wait adds each frame's unscaled delta, so it counts real elapsed time.
 		float num2 = 0f;
 		Buttons.SetActive(!ButtonsFailed.activeSelf);
 		if (Buttons.activeSelf)
@@ -234,7 +232,7 @@ public class ChallengeOverUi : MonoBehaviour
 			// 0.2s per extra star.
 			while (num2 <= 0.5f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 		}
@@ -251,7 +249,7 @@ public class ChallengeOverUi : MonoBehaviour
 		num2 = 0f;
 		while (num2 <= 0.2f)
 		{
-			num2 += num;
+			num2 += Time.unscaledDeltaTime;
 			yield return null;
 		}
 		if (_gotStarsCount == 0)
@@ -264,7 +262,7 @@ public class ChallengeOverUi : MonoBehaviour
 			num2 = 0f;
 			while (num2 <= 0.2f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 			HighScore.SetActive(value: true);
@@ -275,7 +273,7 @@ public class ChallengeOverUi : MonoBehaviour
 			num2 = 0f;
 			while (num2 <= 0.33f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 		}
@@ -289,7 +287,7 @@ public class ChallengeOverUi : MonoBehaviour
 			num2 = 0f;
 			while (num2 <= 0.2f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 			Star2.SetActive(value: true);
@@ -300,7 +298,7 @@ public class ChallengeOverUi : MonoBehaviour
 			num2 = 0f;
 			while (num2 <= 0.2f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 			Star3.SetActive(value: true);
@@ -308,7 +306,7 @@ public class ChallengeOverUi : MonoBehaviour
 			num2 = 0f;
 			while (num2 <= 0.2f)
 			{
-				num2 += num;
+				num2 += Time.unscaledDeltaTime;
 				yield return null;
 			}
 			// The "GSSHONW" key makes the ghost share popup open only once ever; later three-star

@@ -81,8 +81,6 @@ public class CrossPromoFullScreen : MonoBehaviour {
 
         if (anythingFound == false)
         {
-           OpenBigPromo(sorted[priorityIndex]);
-           GameDataController.Save(sorted[priorityIndex].Priority, "PromoRun");
            return;
         }
 

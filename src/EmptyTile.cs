@@ -22,8 +22,7 @@ public class EmptyTile : MonoBehaviour
             var c = this.GetComponent<BoxCollider>();
             if (!c.enabled)
                 return;
-            // Box uses lossyScale while mesh uses localScale. The two differ under a scaled
-            // parent.
+            // Box and mesh use lossyScale, so both are drawn at world size under a scaled parent.
             Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
             Gizmos.DrawCube(c.center, c.size);
         }
@@ -32,7 +31,7 @@ public class EmptyTile : MonoBehaviour
             var c = GetComponent<MeshCollider>();
             if (!c.enabled)
                 return;
-            Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, transform.localScale);
+            Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
             Gizmos.DrawMesh(c.sharedMesh);
         }
         else if (GetComponent<CapsuleCollider>() != null)

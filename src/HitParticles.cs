@@ -43,7 +43,7 @@ public class HitParticles : MonoBehaviour
 		Transform t = p.transform;
 		t.parent = TrackController.Instance.Root;
 		t.position = point;
-		t.LookAt(direction);
+		t.LookAt(point + direction);
 
 		p.gameObject.SetActive(true);
 

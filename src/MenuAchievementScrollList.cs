@@ -71,12 +71,10 @@ public class MenuAchievementScrollList : MonoBehaviour
 
 	private IEnumerator MoveScroller()
 	{
-		// timer holds the delta of the first frame only, so the ~0.15 s wait is counted in that
-		// frame's length.
-		float timer = Time.deltaTime;
+		// The ~0.15 s wait counts each frame's unscaled delta, so it also ends while time stands still.
 		float waitTime = 0f;
 		while (waitTime <= .15f) {
-			waitTime += timer;
+			waitTime += Time.unscaledDeltaTime;
 			yield return null;
 		}
 

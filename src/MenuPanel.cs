@@ -15,7 +15,7 @@ public class MenuPanel : MonoBehaviour
 	{
 		Activate(IsActive);
         Debug.Log("当前对象名字=="+transform.name);
-        Transform[] trans = transform.GetComponentsInChildren<Transform>();
+        Transform[] trans = transform.GetComponentsInChildren<Transform>(true);
             for (int i = 0; i < trans.Length; i++)
             {
                 Debug.Log("当前面板==" + trans[i].name + "=i=" + i);

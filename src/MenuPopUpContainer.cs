@@ -374,14 +374,12 @@ public class MenuPopUpContainer : MonoBehaviour
         AudioController.Instance.Play(AudioTag.AudioTagEffect.Star1);
 
         InfoPopUp.transform.parent.gameObject.SetActive(true);
-        // The unscaled frame delta is sampled once and reused for every frame, so the toast also
-        // ends while the game is paused. The 2 s hold and 0.3 s fade are counted in multiples of
-        // the first frame's delta, not in real time.
-        float delta = Time.unscaledDeltaTime;
+        // The 2 s hold and 0.3 s fade count each frame's unscaled delta, so the toast also ends
+        // while the game is paused.
         float timer = 0f;
         while (timer <= 2f)
         {
-            timer += delta;
+            timer += Time.unscaledDeltaTime;
             yield return null;
         }
 
@@ -396,15 +394,13 @@ public class MenuPopUpContainer : MonoBehaviour
         timer = 0f;
         while (timer <= .3f)
         {
-            timer += delta;
+            timer += Time.unscaledDeltaTime;
             yield return null;
         }
 
         _showing = false;
         InfoPopUp.transform.parent.gameObject.SetActive(false);
-        // When the toast ends, the camera stays on only for the no-ads popup. Other open dialogs
-        // get the camera back from their own open calls, not from here.
-        PopUpCamera.enabled = NoAdsPopup.gameObject.activeSelf;
+        // When the toast ends, Update turns the camera off once no dialog is open.
     }
 
     public void OpenCredits()

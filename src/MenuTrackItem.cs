@@ -82,20 +82,19 @@ public class MenuTrackItem : MonoBehaviour
         }
         else
         {
+            _playEffect = 0f;
             LockObject.SetActive(false);
         }
     }
 
     IEnumerator DisableEffects(float waitTime)
     {
-        float delta = Time.deltaTime;
         float timer = 0f;
         // The lock hides after about a third of the wait. The effect hides after about two thirds
-        // more, so the total is roughly the full wait. Both use the delta sampled on the first
-        // frame.
+        // more, so the total is roughly the full wait. Both count each frame's delta.
         while (timer <= waitTime * .33f)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
 
@@ -104,7 +103,7 @@ public class MenuTrackItem : MonoBehaviour
         timer = 0f;
         while (timer <= waitTime * .66f)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
 

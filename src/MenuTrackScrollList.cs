@@ -512,13 +512,11 @@ public class MenuTrackScrollList : MonoBehaviour
 
     IEnumerator MoveScroller()
     {
-        // deltaTime is read only once. The wait is therefore about 0.15 seconds measured in frames
-        // of that first length, which gives layout time to settle before positions are read.
-        float delta = Time.deltaTime;
+        // About 0.15 unscaled seconds, which gives layout time to settle before positions are read.
         float testTime = 0f;
         while (testTime <= 0.15f)
         {
-            testTime += delta;
+            testTime += Time.unscaledDeltaTime;
             yield return null;
         }
 

@@ -18,14 +18,12 @@ public class NewStarEffect : MonoBehaviour
 
     IEnumerator ShowEffect()
     {
-        // The step is sampled once, so the 0.7 s delay assumes the frame time stays roughly
-        // constant; if the first frame is long or short, the delay scales with it.
-        float deltaTime = Time.deltaTime;
+        // The 0.7 s delay counts each frame's unscaled delta, so it also runs while time stands still.
         float t = 0f;
 
         while (t <= 0.7f)
         {
-            t += deltaTime;
+            t += Time.unscaledDeltaTime;
             yield return null;
         }
         
@@ -41,12 +39,11 @@ public class NewStarEffect : MonoBehaviour
     {
         // Unscaled time lets the hide still happen while the game is paused with timeScale at
         // zero.
-        float deltaTime = Time.unscaledDeltaTime;
         float t = 0f;
         
         while (t <= waitTime)
         {
-            t += deltaTime;
+            t += Time.unscaledDeltaTime;
             yield return null;
         }
         LevelUnlockEffect.gameObject.SetActive(false);

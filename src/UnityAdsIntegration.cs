@@ -348,7 +348,7 @@ public class UnityAdsIntegration : MonoBehaviour
 
     public void ShowStarVideo()
     {
-        if (IsRewardVideoAvailable(PlacementStarAd))
+        if (IronSource.Agent.isRewardedVideoAvailable())
         {
             AudioController.Instance.FadeToAdsMusic();
             IronSource.Agent.showRewardedVideo(PlacementStarAd);

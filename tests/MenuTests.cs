@@ -306,9 +306,8 @@ public class MenuTests
         p.Do("press OpenPromo", "wait 0.5");
         Assert.Contains("https://example.com/promo-b", Host.OpenedUrls);
         Assert.Contains("PromoContent: off", p.Do("show PromoContent"));
-        // None ranks above the promo shown: the top one is shown again.
+        // None ranks above the promo shown: none opens.
         p.Relaunch();
-        Assert.Contains("PromoContent: on", p.Do("wait 0.5", "show PromoContent"));
-        Assert.Equal("PromoB", Object.FindObjectOfType<CrossPromoFullScreen>().PromoImage.texture.name);
+        Assert.Contains("PromoContent: off", p.Do("wait 0.5", "show PromoContent"));
     }
 }

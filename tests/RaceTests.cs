@@ -355,6 +355,8 @@ public class RaceTests
         Assert.True(shown[0].IsPlaying);
         Assert.Equal(7, shown[0].MaxParticles);
         Assert.Same(Track.Root, shown[0].transform.parent);
+        // The emitter faces away from the wall, back towards the car.
+        Assert.True(Vector3.Dot(shown[0].transform.forward, (Car.transform.position - shown[0].transform.position).normalized) > 0.9f);
 
         var body = Car.Grp_BodyPlusBlobShadow.transform;
         Assert.Equal(-0.1f + 0.131f - At.y, body.Find("Shadow/ShadowQuad").localPosition.y, 4);

@@ -140,8 +140,9 @@ public class ServicesTests
             Assert.Contains("NoInternet: on at (0.0, 0.0, -200.0) Price=$1.99", p.Do("show NoInternet"));
             Assert.Equal(0f, Time.timeScale);
             Assert.Contains(failed, Buy(p, "BuyNoAds"));
-            // The toast ends while the game stands still.
+            // The toast ends while the game stands still, and the pop-up stays drawn.
             Assert.Contains("Info: off", p.Do("show Info"));
+            Assert.True(MenuPopUpContainer.Instance.PopUpCamera.enabled);
         }
         finally
         {
@@ -200,8 +201,16 @@ public class ServicesTests
         Do(p, exitToNoAds);
         Assert.Contains(string.Format(tries, 3), p.Do("show NoAdsPopup"));
 
-        // The star video from the star gate adds an ad star, which opens the gate.
-        Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press GetStar", "wait 0.5");
+        // The star video from the star gate (ironSource's, whatever Unity Ads has) adds an ad star, which opens the gate.
+        Advertisement.NoFill = true;
+        try
+        {
+            Do(p, "press NoThanks", "press Play", "wait 0.5", "press Chapter1", "wait 0.5", "press GetStar", "wait 0.5");
+        }
+        finally
+        {
+            Advertisement.NoFill = false;
+        }
         Assert.Equal(1, SaveGame.Instance.AdStars);
         Assert.Contains("Stars=07", p.Do("show Stars"));
         Assert.DoesNotContain("GetStar", p.Do("list"));

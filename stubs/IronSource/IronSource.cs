@@ -15,6 +15,7 @@ public class IronSource
         public void loadInterstitial() { Calls.Add("loadInterstitial"); }
         public bool isInterstitialReady() { return true; }
         public bool isInterstitialPlacementCapped(string placementName) { return false; }
+        public bool isRewardedVideoAvailable() { return true; }
         public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position) { Calls.Add("loadBanner"); }
         public void hideBanner() { Calls.Add("hideBanner"); }
 
@@ -33,6 +34,7 @@ public interface IronSourceIAgent
     void loadInterstitial();
     bool isInterstitialReady();
     bool isInterstitialPlacementCapped(string placementName);
+    bool isRewardedVideoAvailable();
     void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position);
     void hideBanner();
     void showRewardedVideo(string placementName);
