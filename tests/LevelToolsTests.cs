@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Level tools and the nearest-face demo (issue 8), in the tracks loaded through the start.</summary>
+/// <summary>Level tools and the nearest-face demo, in the tracks loaded through the start.</summary>
 public class LevelToolsTests
 {
     [Fact]

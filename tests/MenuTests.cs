@@ -2,7 +2,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Boot, menus, track list, settings, language and pop-ups (issue 4), through the start.</summary>
+/// <summary>Boot, menus, track list, settings, language and pop-ups, through the start.</summary>
 public class MenuTests
 {
     static MainController Menu => Object.FindObjectOfType<MainController>();

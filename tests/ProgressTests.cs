@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Level loading, progress and saved stats (issue 3), through the start.</summary>
+/// <summary>Level loading, progress and saved stats, through the start.</summary>
 public class ProgressTests
 {
     public static readonly string[] ToChapter1 = { "press Play", "wait 0.3", "press Chapter1", "wait 0.3" };

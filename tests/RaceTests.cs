@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Racing, collect levels, race over, race panels and ghosts (issue 5), through the start.</summary>
+/// <summary>Racing, collect levels, race over, race panels and ghosts, through the start.</summary>
 public class RaceTests
 {
     /// <summary>
