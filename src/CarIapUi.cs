@@ -16,7 +16,7 @@ public class CarIapUi : MonoBehaviour
 		GetComponent<Popup>().Open();
 
 		// Integer division rounds down, e.g. 5 becomes 2.
-		SaveGame.Instance.AdResets = (int)(SaveGame.Instance.AdResets / 2);
+		SaveGame.Instance.AdResets = SaveGame.Instance.AdResets / 2;
 		// Clears the pending request so a trial that has ended does not reopen this pop-up.
 		CarModifier.Instance.ShowPopUpForCarId = -1;
 	}

@@ -26,35 +26,35 @@ public class CarModifierUi : MonoBehaviour
 		// Each car contributes three navigable objects (select, test drive, buy), plus one slot
 		// for the unlock-all button and one for the close action; five cars need 5*3+2 = 17 slots.
 		_panel.Inputs.InObjects = new GameObject[CarModifier.Instance.Cars.Count * 3 + 2];
-		int num = SceneLoader.Instance.CalculateStarCount();
+		int starCount = SceneLoader.Instance.CalculateStarCount();
 		// Sticker total is the dev stars of groups 0 and 1 added together; it is compared against
 		// each car's StickerLockValue.
-		int num2 = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
-		int num3 = 0;
+		int stickerCount = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
+		int slot = 0;
 		for (int i = 0; i < CarModifier.Instance.Cars.Count; i++)
 		{
 			Car car = CarModifier.Instance.Cars[i];
 			// The template item is cloned once per car under the same parent and hidden after the
 			// loop, so only the clones stay visible.
-			GameObject obj = Object.Instantiate(CarRootItem.gameObject, CarRootItem.transform.parent);
-			CarItem component = obj.GetComponent<CarItem>();
-			SetMainPart(component, i);
-			component.CarId = i;
-			SetContent(component, car, i, num, num2);
-			_panel.Inputs.InObjects[num3] = component.SelectButton;
-			_panel.Inputs.InObjects[num3 + 1] = component.TestDriveObject;
-			_panel.Inputs.InObjects[num3 + 2] = component.BuyButton;
-			num3 += 3;
-			obj.SetActive(value: true);
-			_carItems[i] = component;
+			GameObject clone = Object.Instantiate(CarRootItem.gameObject, CarRootItem.transform.parent);
+			CarItem carItem = clone.GetComponent<CarItem>();
+			SetMainPart(carItem, i);
+			carItem.CarId = i;
+			SetContent(carItem, car, i, starCount, stickerCount);
+			_panel.Inputs.InObjects[slot] = carItem.SelectButton;
+			_panel.Inputs.InObjects[slot + 1] = carItem.TestDriveObject;
+			_panel.Inputs.InObjects[slot + 2] = carItem.BuyButton;
+			slot += 3;
+			clone.SetActive(true);
+			_carItems[i] = carItem;
 		}
-		// After the loop num3 equals Cars.Count*3, so these two writes fill the last two slots of
+		// After the loop slot equals Cars.Count*3, so these two writes fill the last two slots of
 		// the array.
-		_panel.Inputs.InObjects[num3] = UnlockAllPrize.transform.parent.gameObject;
-		num3++;
-		_panel.Inputs.InObjects[num3] = _panel.Inputs.CloseAction.gameObject;
+		_panel.Inputs.InObjects[slot] = UnlockAllPrize.transform.parent.gameObject;
+		slot++;
+		_panel.Inputs.InObjects[slot] = _panel.Inputs.CloseAction.gameObject;
 		SetSelected(_currentCarIndex);
-		CarRootItem.gameObject.SetActive(value: false);
+		CarRootItem.gameObject.SetActive(false);
 		if (_panel.IsActive && CustomInputController.Instance != null && CustomInputController.Instance.GetCurrentMenu() != CustomInputController.InputMenu.CarSelect)
 		{
 			CustomInputController.Instance.SetCurrentButtons(_panel, 0);
@@ -66,22 +66,22 @@ public class CarModifierUi : MonoBehaviour
 	/// Locked cars show buy and test drive only when they have no star or sticker requirement; a
 	/// requirement shows its lock badge only while the player's count is below it, e.g. "12/20".
 	/// </summary>
-	private static void SetContent(CarItem ci, Car car, int i, int starbaCount, int stickerCount)
+	private static void SetContent(CarItem ci, Car car, int i, int starCount, int stickerCount)
 	{
 		if (car.IsLocked)
 		{
 			// Price text stays empty when no IAP manager exists yet.
-			ci.CarPrize.text = ((!(UnityIAPManager.Instance != null)) ? string.Empty : UnityIAPManager.Instance.GetCarPrize(i));
+			ci.CarPrize.text = ((UnityIAPManager.Instance == null) ? string.Empty : UnityIAPManager.Instance.GetCarPrize(i));
 			ci.BuyButton.SetActive(car.StarLockValue <= 0 && car.StickerLockValue <= 0);
-			ci.LockedObject.SetActive(value: true);
-			ci.SelectButton.SetActive(value: false);
+			ci.LockedObject.SetActive(true);
+			ci.SelectButton.SetActive(false);
 			ci.TestDriveObject.SetActive(car.AdUnlockTimer <= 0f && car.StarLockValue <= 0 && car.StickerLockValue <= 0);
 			ci.TestDriveRunningObject.SetActive(car.AdUnlockTimer > 0f);
-			ci.StarLockItem.SetActive(car.StarLockValue > starbaCount);
+			ci.StarLockItem.SetActive(car.StarLockValue > starCount);
 			ci.StickerLockItem.SetActive(car.StickerLockValue > stickerCount);
 			if (ci.StarLockItem.activeSelf)
 			{
-				ci.StarLockItem.GetComponentInChildren<UnityEngine.UI.Text>().text = $"{starbaCount}/{car.StarLockValue}";
+				ci.StarLockItem.GetComponentInChildren<UnityEngine.UI.Text>().text = $"{starCount}/{car.StarLockValue}";
 			}
 			if (ci.StickerLockItem.activeSelf)
 			{
@@ -89,56 +89,56 @@ public class CarModifierUi : MonoBehaviour
 			}
 			return;
 		}
-		ci.TestDriveObject.SetActive(value: false);
-		ci.TestDriveRunningObject.SetActive(value: false);
-		ci.BuyButton.SetActive(value: false);
-		ci.LockedObject.SetActive(value: false);
+		ci.TestDriveObject.SetActive(false);
+		ci.TestDriveRunningObject.SetActive(false);
+		ci.BuyButton.SetActive(false);
+		ci.LockedObject.SetActive(false);
 		// An unlocked car still hides its select button while its star requirement exceeds the
 		// current count.
-		ci.SelectButton.SetActive(car.StarLockValue <= starbaCount);
-		ci.StarLockItem.SetActive(value: false);
-		ci.StickerLockItem.SetActive(value: false);
+		ci.SelectButton.SetActive(car.StarLockValue <= starCount);
+		ci.StarLockItem.SetActive(false);
+		ci.StickerLockItem.SetActive(false);
 	}
 
 	private void OnEnable()
 	{
-		UnlockAllPrize.gameObject.SetActive(value: false);
-		Debug.Log((object)"汽车修改界面=1=");
+		UnlockAllPrize.gameObject.SetActive(false);
+		Debug.Log("汽车修改界面=1=");
 		// Start fills _carItems; the first enable runs before Start, which refreshes the items once
 		// they exist.
 		if (_carItems == null)
 		{
 			return;
 		}
-		Debug.Log((object)"汽车修改界面=2=");
+		Debug.Log("汽车修改界面=2=");
 		// Setting the timer to 1 makes the next Update pass the greater-than-1 check after any
 		// positive frame time, so timers refresh almost at once.
 		_testDriveTimer = 1f;
-		Debug.Log((object)"汽车修改界面=3=");
-		bool flag = false;
-		Debug.Log((object)"汽车修改界面=4=");
-		int num = SceneLoader.Instance.CalculateStarCount();
-		Debug.Log((object)"汽车修改界面=5=");
-		int num2 = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
-		Debug.Log((object)"汽车修改界面=6=");
+		Debug.Log("汽车修改界面=3=");
+		bool anyLocked = false;
+		Debug.Log("汽车修改界面=4=");
+		int starCount = SceneLoader.Instance.CalculateStarCount();
+		Debug.Log("汽车修改界面=5=");
+		int stickerCount = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
+		Debug.Log("汽车修改界面=6=");
 		for (int i = 0; i < CarModifier.Instance.Cars.Count; i++)
 		{
 			Car car = CarModifier.Instance.Cars[i];
 			CarItem ci = _carItems[i];
 			// A requirement of 0 means that lock is not used; a locked car unlocks as soon as
 			// either used requirement is met.
-			if (car.IsLocked && ((car.StarLockValue > 0 && car.StarLockValue <= num) || (car.StickerLockValue > 0 && car.StickerLockValue <= num2)))
+			if (car.IsLocked && ((car.StarLockValue > 0 && car.StarLockValue <= starCount) || (car.StickerLockValue > 0 && car.StickerLockValue <= stickerCount)))
 			{
 				CarModifier.Instance.UnlockCar(i);
 			}
 			// Content is set after a possible unlock so the item reflects the new state.
-			SetContent(ci, car, i, num, num2);
-			if (!flag && car.IsLocked)
+			SetContent(ci, car, i, starCount, stickerCount);
+			if (!anyLocked && car.IsLocked)
 			{
-				flag = car.IsLocked;
+				anyLocked = car.IsLocked;
 			}
 		}
-		Debug.Log((object)"汽车修改界面=7=");
+		Debug.Log("汽车修改界面=7=");
 		SetSelected(_currentCarIndex);
 	}
 
@@ -164,15 +164,15 @@ public class CarModifierUi : MonoBehaviour
 			{
 				if (!_carItems[i].TestDriveRunningObject.activeSelf)
 				{
-					_carItems[i].TestDriveRunningObject.SetActive(value: true);
-					_carItems[i].TestDriveObject.SetActive(value: false);
+					_carItems[i].TestDriveRunningObject.SetActive(true);
+					_carItems[i].TestDriveObject.SetActive(false);
 				}
 				_carItems[i].TestDriveTimerText.text = Utils.FormatMinutesLeft(CarModifier.Instance.Cars[i].AdUnlockTimer);
 			}
 			else if (CarModifier.Instance.Cars[i].AdUnlockTimer < 0f && CarModifier.Instance.Cars[i].IsLocked && (_carItems[i].TestDriveRunningObject.activeSelf || _carItems[i].SelectedObject.activeSelf))
 			{
-				_carItems[i].TestDriveRunningObject.SetActive(value: false);
-				_carItems[i].TestDriveObject.SetActive(value: true);
+				_carItems[i].TestDriveRunningObject.SetActive(false);
+				_carItems[i].TestDriveObject.SetActive(true);
 				if (_currentCarIndex == i)
 				{
 					// A car whose trial ended cannot stay selected, so selection falls back to car
@@ -197,8 +197,8 @@ public class CarModifierUi : MonoBehaviour
 		{
 			if (CarModifier.Instance.Cars[i].AdUnlockTimer > 0f)
 			{
-				_carItems[i].LockedObject.SetActive(value: false);
-				_carItems[i].BuyButton.SetActive(value: false);
+				_carItems[i].LockedObject.SetActive(false);
+				_carItems[i].BuyButton.SetActive(false);
 				_carItems[i].SelectButton.SetActive(i != _currentCarIndex);
 			}
 			else
@@ -215,7 +215,7 @@ public class CarModifierUi : MonoBehaviour
 	public void ButtonPurhcaseAllCars()
 	{
 		UnityIAPManager.Instance.BuyAllCars();
-		Debug.Log((object)("解锁所有按钮名字==" + EventSystem.current.currentSelectedGameObject.transform.parent.name));
+		Debug.Log("解锁所有按钮名字==" + EventSystem.current.currentSelectedGameObject.transform.parent.name);
 	}
 
 	public void PurhaseAllCompleted()
@@ -236,11 +236,11 @@ public class CarModifierUi : MonoBehaviour
 	/// </summary>
 	private static void SetMainPart(CarItem car, int index)
 	{
-		int num = 0;
-		foreach (Transform item in car.RootTransform)
+		int childIndex = 0;
+		foreach (Transform child in car.RootTransform)
 		{
-			item.gameObject.SetActive(num == index);
-			num++;
+			child.gameObject.SetActive(childIndex == index);
+			childIndex++;
 		}
 	}
 }
