@@ -93,9 +93,9 @@ public class MenuAchievementScrollList : MonoBehaviour
 			if (DeviceSettings.RunningOnTV) {
 				GcButton.SetActive(false);
 				// On TV only the first top-panel input is kept, once per component lifetime.
-				GameObject temp = _topPanel.Inputs.InObjects[0];
+				GameObject firstInput = _topPanel.Inputs.InObjects[0];
 				_topPanel.Inputs.InObjects = new GameObject[1];
-				_topPanel.Inputs.InObjects[0] = temp;
+				_topPanel.Inputs.InObjects[0] = firstInput;
 			}
 		}
 

@@ -57,9 +57,9 @@ public class MenuLocalization : MonoBehaviour
 	private void UpdateTexts()
 	{
 		// Inactive children are included, so hidden panels are already translated when shown.
-		Text[] componentsInChildren = GetComponentsInChildren<Text>(true);
+		Text[] texts = GetComponentsInChildren<Text>(true);
 
-		foreach (Text uiText in componentsInChildren)
+		foreach (Text uiText in texts)
 		{
 			// The object name doubles as the localization key.
 			if (uiText.gameObject.name.StartsWith(StartsWithString))
@@ -68,9 +68,9 @@ public class MenuLocalization : MonoBehaviour
 			}
 		}
 
-		var componentsInChildren2 = GetComponentsInChildren<TextMesh>(true);
+		var meshes = GetComponentsInChildren<TextMesh>(true);
 
-		foreach (TextMesh uiText in componentsInChildren2)
+		foreach (TextMesh uiText in meshes)
 		{
 			if (uiText.gameObject.name.StartsWith(StartsWithString))
 			{

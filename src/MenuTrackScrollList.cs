@@ -52,11 +52,11 @@ public class MenuTrackScrollList : MonoBehaviour
         int stars = SceneLoader.Instance.CalculateStarCount();
         StarCountText.text = string.Format("{0:00}", stars);
 
-        bool hasSixStars = false;
+        bool locked = false;
         int starGateId = 0;
-        bool devActive = DeviceSettings.RunningOnTV;
+        bool onTV = DeviceSettings.RunningOnTV;
 
-        GameObject ignoreObject = _topPanel.Inputs.InObjects[0];
+        GameObject firstInput = _topPanel.Inputs.InObjects[0];
 
         // Only players with IAPDone at zero or below get the no-ads popup button in the top row's
         // navigation list. The first entry is kept from the existing list, and the close button
@@ -64,14 +64,14 @@ public class MenuTrackScrollList : MonoBehaviour
         if (SaveGame.Instance.IAPDone <= 0)
         {
 			_topPanel.Inputs.InObjects = new GameObject[3];
-            _topPanel.Inputs.InObjects[0] = ignoreObject;
+            _topPanel.Inputs.InObjects[0] = firstInput;
             _topPanel.Inputs.InObjects[1] = MenuPopUpContainer.Instance.NoAdsPopup.GetComponentInChildren<Button>(true).gameObject;
             _topPanel.Inputs.InObjects[2] = _topPanel.Inputs.CloseAction.gameObject;
         }
         else
         {
             _topPanel.Inputs.InObjects = new GameObject[2];
-			_topPanel.Inputs.InObjects[0] = ignoreObject;
+			_topPanel.Inputs.InObjects[0] = firstInput;
 			_topPanel.Inputs.InObjects[1] = _topPanel.Inputs.CloseAction.gameObject;
         }
 
@@ -163,10 +163,10 @@ public class MenuTrackScrollList : MonoBehaviour
             item.Star2.SetActive(bestTime > 0f && bestTime <= scene.Target2);
             item.Star3.SetActive(bestTime > 0f && bestTime <= scene.Target3);
 
-            // hasSixStars is a running flag. Once it is set, this track and every later one in the
+            // locked is a running flag. Once it is set, this track and every later one in the
             // list are shown locked and lose their leaderboard row.
-            item.LockObject.SetActive(hasSixStars);
-            item.LeaderboardObject.transform.parent.gameObject.SetActive(!hasSixStars);
+            item.LockObject.SetActive(locked);
+            item.LeaderboardObject.transform.parent.gameObject.SetActive(!locked);
             if (item.CollectableTrackObject != null)
             {
                 item.CollectableTrackObject.SetActive(scene.CollectableCount > 0);
@@ -184,7 +184,7 @@ public class MenuTrackScrollList : MonoBehaviour
             }
 
             // A track without its first star locks every track after it.
-            if (!item.Star1.activeSelf) hasSixStars = true;
+            if (!item.Star1.activeSelf) locked = true;
 
             // A star gate follows every third track (i = 2, 5, 8, ...). These use Gates[0],
             // Gates[1], Gates[2] in order. When Gates runs out, no more gates are shown.
@@ -195,7 +195,7 @@ public class MenuTrackScrollList : MonoBehaviour
                 {
                     item.StarGateItem.MissingStars.text = string.Format("{0:00}/{1:00}", stars, SceneLoader.Instance.Gates[starGateId].StarCount);
                     item.StarGateItem.gameObject.SetActive(true);
-                    hasSixStars = true;
+                    locked = true;
                 }
                 else
                 {
@@ -219,7 +219,7 @@ public class MenuTrackScrollList : MonoBehaviour
             item.TrackButton.onClick.AddListener(() => StartLevel(index));
             _items[i] = item;
             
-            if (devActive)
+            if (onTV)
                 item.LeaderboardObject.GetComponentInChildren<Button>().gameObject.SetActive(false);
             else
                 _leaderBoardPanel.Inputs.InObjects[i] = item.LeaderboardObject.GetComponentInChildren<Button>().gameObject;
@@ -253,12 +253,12 @@ public class MenuTrackScrollList : MonoBehaviour
     /// </summary>
     private void UpdateItems()
     {
-        bool devActive = DeviceSettings.RunningOnTV;
+        bool onTV = DeviceSettings.RunningOnTV;
         int stars = SceneLoader.Instance.CalculateStarCount();
         UpdateNextCar(stars);
         StarCountText.text = string.Format("{0:00}", stars);
 
-        bool hasSixStars = false;
+        bool locked = false;
         int starGateId = 0;
 		// The get-stars button is offered on at most one gate, and only when the player has more
 		// than 3 stars.
@@ -352,15 +352,15 @@ public class MenuTrackScrollList : MonoBehaviour
             // first star.
             if (i == scenes.Count - 1) showPopup = item.Star1.activeSelf;
 
-            item.LockObject.SetActive(hasSixStars);
-            item.LeaderboardObject.transform.parent.gameObject.SetActive(!hasSixStars);
+            item.LockObject.SetActive(locked);
+            item.LeaderboardObject.transform.parent.gameObject.SetActive(!locked);
             if (item.CollectableTrackObject != null)
             {
                 item.CollectableTrackObject.SetActive(scene.CollectableCount > 0);
             }
 
             int rankId = SceneLoader.Instance.GetSceneNumber(scene);
-            if (devActive)
+            if (onTV)
             {
 				item.LeaderboardObject.SetActive(false);
             }
@@ -376,8 +376,8 @@ public class MenuTrackScrollList : MonoBehaviour
 			
 			// This is read before this track's own stars can change the flag. It is true only if
 			// the track was locked last time and is no longer locked now.
-			bool wasLocked = _locks[i] && !hasSixStars;
-            if (!item.Star1.activeSelf) hasSixStars = true;
+			bool justUnlocked = _locks[i] && !locked;
+            if (!item.Star1.activeSelf) locked = true;
 
             if (i > 0 && (i + 1) % 3 == 0)
             {
@@ -392,7 +392,7 @@ public class MenuTrackScrollList : MonoBehaviour
                     item.StarGateItem.GetStarButton.SetActive(showStarGate && !_items[i - 1].LockObject.activeSelf && SceneLoader.Instance.Gates[starGateId].StarCount - stars < 4);
 					// This clears the flag so that later closed gates never show the button.
 					showStarGate = false;
-                    hasSixStars = true;
+                    locked = true;
                 }
                 else
                 {
@@ -407,7 +407,7 @@ public class MenuTrackScrollList : MonoBehaviour
             }
 
             _locks[i] = item.LockObject.activeSelf;
-            if (wasLocked)
+            if (justUnlocked)
             {	
                 // _firstTimer is false only on the first refresh after enabling, and the effect
                 // receives that flag. A newly unlocked track becomes the saved last level, so the
@@ -503,9 +503,9 @@ public class MenuTrackScrollList : MonoBehaviour
     {
         // This moves the content horizontally so the target lines up where the content origin was,
         // measured in the scroller's local space. The vertical position is kept.
-        Vector2 currentWorldPos = (Vector2)Scroller.transform.InverseTransformPoint(_contentRect.position);
-        Vector2 targetWorldPos = (Vector2)Scroller.transform.InverseTransformPoint(target);
-        Vector2 delta = currentWorldPos - targetWorldPos;
+        Vector2 contentPos = Scroller.transform.InverseTransformPoint(_contentRect.position);
+        Vector2 targetPos = Scroller.transform.InverseTransformPoint(target);
+        Vector2 delta = contentPos - targetPos;
         delta.y = _contentRect.anchoredPosition.y;
         _contentRect.anchoredPosition = delta;
     }
@@ -513,10 +513,10 @@ public class MenuTrackScrollList : MonoBehaviour
     IEnumerator MoveScroller()
     {
         // About 0.15 unscaled seconds, which gives layout time to settle before positions are read.
-        float testTime = 0f;
-        while (testTime <= 0.15f)
+        float elapsed = 0f;
+        while (elapsed <= 0.15f)
         {
-            testTime += Time.unscaledDeltaTime;
+            elapsed += Time.unscaledDeltaTime;
             yield return null;
         }
 
@@ -550,13 +550,12 @@ public class MenuTrackScrollList : MonoBehaviour
         if (_panelId == 0 && _lastLevel != CustomInputController.Instance.GetSelected())
         {
             _lastLevel = CustomInputController.Instance.GetSelected();
-            Vector2 currentWorldPos = (Vector2)Scroller.transform.InverseTransformPoint(_contentRect.position);
+            Vector2 contentPos = Scroller.transform.InverseTransformPoint(_contentRect.position);
             // The scroll target is clamped to items 1 through Length-2, so the end tracks keep a
             // neighbour in view. For example, with 10 items, selecting 0 aims at 1 and selecting 9
             // aims at 8.
-            Vector2 targetWorldPos = (Vector2)Scroller.transform.InverseTransformPoint(_items[Mathf.Min(Mathf.Max(1, _lastLevel), _items.Length - 2)].transform.position);
-            Vector2 delta = currentWorldPos - targetWorldPos;
-            _scrollTarget = delta;
+            Vector2 targetPos = Scroller.transform.InverseTransformPoint(_items[Mathf.Min(Mathf.Max(1, _lastLevel), _items.Length - 2)].transform.position);
+            _scrollTarget = contentPos - targetPos;
             _scrollTarget.y = _contentRect.anchoredPosition.y;
             _moveUsed = true;
         }
