@@ -54,29 +54,29 @@ public class ChallengeOverUi : MonoBehaviour
 	{
 		_noPopUps = false;
 		_challengePopUpOnce = false;
-		Buttons.SetActive(value: false);
-		base.gameObject.SetActive(value: true);
-		Star1.SetActive(value: false);
-		Star2.SetActive(value: false);
-		Star3.SetActive(value: false);
-		FailedObject.SetActive(value: false);
-		HighScore.SetActive(value: false);
-		SendGhostButton.SetActive(value: false);
+		Buttons.SetActive(false);
+		gameObject.SetActive(true);
+		Star1.SetActive(false);
+		Star2.SetActive(false);
+		Star3.SetActive(false);
+		FailedObject.SetActive(false);
+		HighScore.SetActive(false);
+		SendGhostButton.SetActive(false);
 		AudioController.Instance.Play(AudioTag.AudioTagEffect.Coin);
-		// flag guards every read of the current scene; without a scene, targets fall back to 10, 9
+		// hasScene guards every read of the current scene; without a scene, targets fall back to 10, 9
 		// and 8 seconds.
-		bool flag = SceneLoader.Instance.Current != null && SceneLoader.Instance.Current.Storage != null;
-		float num = 0f;
-		if (flag)
+		bool hasScene = SceneLoader.Instance.Current != null && SceneLoader.Instance.Current.Storage != null;
+		float shownTime = 0f;
+		if (hasScene)
 		{
-			num = SceneLoader.Instance.Current.Storage.GetBestTime();
+			shownTime = SceneLoader.Instance.Current.Storage.GetBestTime();
 		}
-		BestTime.text = $"{((num <= 0f) ? "-" : Utils.FormatTime(num))}";
+		BestTime.text = $"{((shownTime <= 0f) ? "-" : Utils.FormatTime(shownTime))}";
 		// Keeps the stored best time, read before this lap, for the record check and leaderboard
 		// post.
-		float num2 = num;
-		int num3 = 0;//星星数
-		RacenameText.text = ((!flag) ? string.Empty : SceneLoader.Instance.Current.VisibleName);
+		float bestTime = shownTime;
+		int starCount = 0;//星星数
+		RacenameText.text = ((!hasScene) ? string.Empty : SceneLoader.Instance.Current.VisibleName);
         //赛道名称汉化
         if (RacenameText.text == "Snow")RacenameText.text = "雪";
         if (RacenameText.text == "Ice")RacenameText.text = "冰";
@@ -130,26 +130,26 @@ public class ChallengeOverUi : MonoBehaviour
         if (RacenameText.text == "Rampy")RacenameText.text = "兰皮";
         if (RacenameText.text == "Longhaul")RacenameText.text = "长途";
         float lapTime = TrackController.Instance.LapTime;
-		num = ((!flag) ? 10f : SceneLoader.Instance.Current.Target1);
+		shownTime = ((!hasScene) ? 10f : SceneLoader.Instance.Current.Target1);
 		// Each target met adds one star, so a lap of 8.5 against 10/9/8 earns two.
-		if (lapTime <= num)
+		if (lapTime <= shownTime)
 		{
-			num3++;
+			starCount++;
 		}
-		Target1.text = $"{((num <= 0f) ? "-" : Utils.FormatTime(num))}";
-		num = ((!flag) ? 9f : SceneLoader.Instance.Current.Target2);
-		if (lapTime <= num)
+		Target1.text = $"{((shownTime <= 0f) ? "-" : Utils.FormatTime(shownTime))}";
+		shownTime = ((!hasScene) ? 9f : SceneLoader.Instance.Current.Target2);
+		if (lapTime <= shownTime)
 		{
-			num3++;
+			starCount++;
 		}
-		Target2.text = $"{((num <= 0f) ? "-" : Utils.FormatTime(num))}";
-		num = ((!flag) ? 8f : SceneLoader.Instance.Current.Target3);
-		if (lapTime <= num)
+		Target2.text = $"{((shownTime <= 0f) ? "-" : Utils.FormatTime(shownTime))}";
+		shownTime = ((!hasScene) ? 8f : SceneLoader.Instance.Current.Target3);
+		if (lapTime <= shownTime)
 		{
-			num3++;
+			starCount++;
 		}
-		Target3.text = $"{((num <= 0f) ? "-" : Utils.FormatTime(num))}";
-		_gotStarsCount = num3;
+		Target3.text = $"{((shownTime <= 0f) ? "-" : Utils.FormatTime(shownTime))}";
+		_gotStarsCount = starCount;
 		// Zero stars shows the failed buttons instead of the normal ones; WaitAndEnable relies on
 		// this flag.
 		ButtonsFailed.SetActive(_gotStarsCount == 0);
@@ -157,16 +157,16 @@ public class ChallengeOverUi : MonoBehaviour
 		{
 			ButtonsFailed.GetComponent<MenuPanel>().Activate(force: true);
 		}
-		num = lapTime;
-		Lap1TimeText.text = Utils.FormatTime(num);
-		Lap1TimeText.transform.parent.gameObject.SetActive(value: false);
+		shownTime = lapTime;
+		Lap1TimeText.text = Utils.FormatTime(shownTime);
+		Lap1TimeText.transform.parent.gameObject.SetActive(false);
 		// A new record is detected when the lap equals the stored best, which assumes the best
 		// time was already updated with this lap.
-		_newRecord = num == num2;
+		_newRecord = shownTime == bestTime;
 		// The ghost was beaten when this lap is shorter than the ghost time; _challengePopUpOnce
 		// keeps it to one popup per race over.
 		_beatenpopupShow = !_challengePopUpOnce && GhostNetwork.Instance != null && GhostNetwork.Instance.GhostTime > 0f && TrackController.Instance.LapTime - GhostNetwork.Instance.GhostTime < 0f;
-		_showGhostShareButton = flag && !SceneLoader.Instance.Current.SceneName.Equals("Track8") && RemoteSettingLoader.GhostShareEnabled && Application.internetReachability != NetworkReachability.NotReachable && _gotStarsCount > 0;
+		_showGhostShareButton = hasScene && !SceneLoader.Instance.Current.SceneName.Equals("Track8") && RemoteSettingLoader.GhostShareEnabled && Application.internetReachability != NetworkReachability.NotReachable && _gotStarsCount > 0;
 		if (SceneLoader.Instance.Current != null)
 		{
 			int sceneNumber = SceneLoader.Instance.GetSceneNumber(SceneLoader.Instance.Current);
@@ -174,17 +174,17 @@ public class ChallengeOverUi : MonoBehaviour
 			{
 				// Leaderboard ids are built from the scene number, e.g. scene 3 posts to "Rally3";
 				// scene numbers of 0 or less and TV devices get no leaderboard.
-				string text = $"Rally{sceneNumber}";
+				string leaderboardId = $"Rally{sceneNumber}";
 				if (_newRecord)
 				{
-					GameCenter.Instance.PostScore(num2, text);
+					GameCenter.Instance.PostScore(bestTime, leaderboardId);
 				}
-				LeaderboarGameObject.SetActive(value: true);
-				if (GameCenter.Instance.GetLeaderboardRanking(text) > 0)
+				LeaderboarGameObject.SetActive(true);
+				if (GameCenter.Instance.GetLeaderboardRanking(leaderboardId) > 0)
 				{
 					// With no known ranking the label shows the localized scores text; SetScore
 					// can replace it with a rank later.
-					LeaderboarGameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = $"#{GameCenter.Instance.GetLeaderboardRanking(text)}";
+					LeaderboarGameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = $"#{GameCenter.Instance.GetLeaderboardRanking(leaderboardId)}";
 				}
 				else
 				{
@@ -193,7 +193,7 @@ public class ChallengeOverUi : MonoBehaviour
 			}
 			else
 			{
-				LeaderboarGameObject.SetActive(value: false);
+				LeaderboarGameObject.SetActive(false);
 			}
 			if (SceneLoader.Instance != null && SceneLoader.Instance.Current != null && CustomAnalytics.Instance != null)
 			{
@@ -220,7 +220,7 @@ public class ChallengeOverUi : MonoBehaviour
 	private IEnumerator WaitAndEnable()
 	{
 		// Every wait adds each frame's unscaled delta, so it counts real elapsed time.
-		float num2 = 0f;
+		float timer = 0f;
 		Buttons.SetActive(!ButtonsFailed.activeSelf);
 		if (Buttons.activeSelf)
 		{
@@ -230,9 +230,9 @@ public class ChallengeOverUi : MonoBehaviour
 		{
 			// Delays follow: 0.5s before the lap time, 0.2s before failure or record, 0.33s, then
 			// 0.2s per extra star.
-			while (num2 <= 0.5f)
+			while (timer <= 0.5f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
 		}
@@ -244,83 +244,83 @@ public class ChallengeOverUi : MonoBehaviour
 			}
 			_challengePopUpOnce = true;
 		}
-		Lap1TimeText.transform.parent.gameObject.SetActive(value: true);
+		Lap1TimeText.transform.parent.gameObject.SetActive(true);
 		AudioController.Instance.Play(AudioTag.AudioTagEffect.ButtonSmall);
-		num2 = 0f;
-		while (num2 <= 0.2f)
+		timer = 0f;
+		while (timer <= 0.2f)
 		{
-			num2 += Time.unscaledDeltaTime;
+			timer += Time.unscaledDeltaTime;
 			yield return null;
 		}
 		if (_gotStarsCount == 0)
 		{
-			FailedObject.SetActive(value: true);
+			FailedObject.SetActive(true);
 			AudioController.Instance.Play(AudioTag.AudioTagEffect.Failed);
 		}
 		if (_newRecord)
 		{
-			num2 = 0f;
-			while (num2 <= 0.2f)
+			timer = 0f;
+			while (timer <= 0.2f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
-			HighScore.SetActive(value: true);
+			HighScore.SetActive(true);
 			AudioController.Instance.Play(AudioTag.AudioTagEffect.HighScore);
 		}
 		if (_gotStarsCount > 0)
 		{
-			num2 = 0f;
-			while (num2 <= 0.33f)
+			timer = 0f;
+			while (timer <= 0.33f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
 		}
 		if (_gotStarsCount > 0)
 		{
-			Star1.SetActive(value: true);
+			Star1.SetActive(true);
 			AudioController.Instance.Play(AudioTag.AudioTagEffect.Star1);
 		}
 		if (_gotStarsCount > 1)
 		{
-			num2 = 0f;
-			while (num2 <= 0.2f)
+			timer = 0f;
+			while (timer <= 0.2f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
-			Star2.SetActive(value: true);
+			Star2.SetActive(true);
 			AudioController.Instance.Play(AudioTag.AudioTagEffect.Star2);
 		}
 		if (_gotStarsCount > 2)
 		{
-			num2 = 0f;
-			while (num2 <= 0.2f)
+			timer = 0f;
+			while (timer <= 0.2f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
-			Star3.SetActive(value: true);
+			Star3.SetActive(true);
 			AudioController.Instance.Play(AudioTag.AudioTagEffect.Star3);
-			num2 = 0f;
-			while (num2 <= 0.2f)
+			timer = 0f;
+			while (timer <= 0.2f)
 			{
-				num2 += Time.unscaledDeltaTime;
+				timer += Time.unscaledDeltaTime;
 				yield return null;
 			}
 			// The "GSSHONW" key makes the ghost share popup open only once ever; later three-star
 			// runs may offer the dev ghost challenge instead, at most once per instance.
-			bool flag = GameDataController.Exists("GSSHONW");
-			if (!flag && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && RemoteSettingLoader.GhostShareEnabled && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
+			bool ghostShareShown = GameDataController.Exists("GSSHONW");
+			if (!ghostShareShown && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && RemoteSettingLoader.GhostShareEnabled && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
 			{
-				GameDataController.Save<bool>(value: true, "GSSHONW");
+				GameDataController.Save<bool>(true, "GSSHONW");
 				if (!_noPopUps)
 				{
 					MenuPopUpContainer.Instance.OpenGhostShare();
 				}
 			}
-			else if (flag && !_devGhostPopUpDone && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
+			else if (ghostShareShown && !_devGhostPopUpDone && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
 			{
 				_devGhostPopUpDone = true;
 				if (!SceneLoader.Instance.Current.Storage.DevBeaten)
