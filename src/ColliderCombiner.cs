@@ -38,8 +38,7 @@ public class ColliderCombiner : MonoBehaviour
 
             for (int i = 0; i < RowTileCount; i++)
             {
-                Vector3 r = transform.position;
-                horizontal.x = r.x + i;
+                horizontal.x = transform.position.x + i;
 
                 Debug.DrawRay(horizontal, RayDir, Color.red, 10f);
                 RaycastHit hit;
@@ -53,8 +52,7 @@ public class ColliderCombiner : MonoBehaviour
                             // The merged box goes on the first tile of the run.
                             tileObject = hit.collider.transform.gameObject;
 
-                            var mimin = hit.collider.bounds.min;
-                            startMin = mimin;
+                            startMin = hit.collider.bounds.min;
                             isStartedChain = true;
                             
                         }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using TapticPlugin;
 using UnityEngine;
@@ -108,8 +107,7 @@ public class MainController : ControllerBase
 		}
 
         // 模式切换
-        GameMode selectdeMode = (GameMode)Enum.ToObject(typeof(GameMode), _selectedMode);
-        SceneLoader.Instance.Mode = selectdeMode;
+        SceneLoader.Instance.Mode = (GameMode)_selectedMode;
         var activeGroup = SceneLoader.Instance.GetGroupScenes(SelectedGroup);
         SceneLoader.Instance.LoadLevel(activeGroup[track].SceneName);
 		// Set after the load is requested so the next OnEnable returns to track selection.

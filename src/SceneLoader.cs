@@ -107,8 +107,7 @@ public class SceneLoader : MonoBehaviour
                 GameObject root = GameObject.Find(Current.SceneName);
                 if (root != null)
                 {
-                    AudioSource[] items = root.transform.GetComponentsInChildren<AudioSource>(true);
-                    foreach (AudioSource audioSourceT in items)
+                    foreach (AudioSource audioSourceT in root.transform.GetComponentsInChildren<AudioSource>(true))
                     {
                         // we set all the sounds to SFX channel
                         audioSourceT.outputAudioMixerGroup = AudioController.Instance.SFXMixerGroup;
@@ -436,10 +435,10 @@ public class SceneLoader : MonoBehaviour
     /// Same per-level rules as CalculateStarCount, but without ad stars and without updating
     /// TotalStars.
     /// </summary>
-    public int CalculateStarCountForGroup(int p0)
+    public int CalculateStarCountForGroup(int group)
     {
         int act = 0;
-        List<SceneDetails> scenes = GetGroupScenes(p0);
+        List<SceneDetails> scenes = GetGroupScenes(group);
         for (int i = 0; i < scenes.Count; i++)
         {
             SceneDetails s = scenes[i];

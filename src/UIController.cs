@@ -161,9 +161,9 @@ public class UIController : ControllerBase
         _restarting = false;
         Rewind = true;
         TrackController.Instance.RestartChallenge();
-        foreach (ResetObject item in TrackController.Instance.Root.GetComponentsInChildren<ResetObject>(true))
+        foreach (ResetObject resetObject in TrackController.Instance.Root.GetComponentsInChildren<ResetObject>(true))
         {
-            item.Reset();
+            resetObject.Reset();
         }
         ChallengeUi.RaceOverUi.DisableEndRoutine();
         BeginRace();

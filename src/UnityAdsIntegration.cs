@@ -101,9 +101,9 @@ public class UnityAdsIntegration : MonoBehaviour
         IronSource.Agent.loadInterstitial();
     }
 
-    private void BannerLoaded(GoogleMobileAdBanner obj)
+    private void BannerLoaded(GoogleMobileAdBanner banner)
     {
-        BannerAvailable = obj.IsLoaded;
+        BannerAvailable = banner.IsLoaded;
         if (BannerAvailable && BannerVisibility()){ ShowBanner();}
     }
 
