@@ -96,7 +96,7 @@ public class HighlightNearestFace : MonoBehaviour
         }
 
         // A face with no distinct indices divides by zero and gives NaN.
-        float cnt = (float)face.distinctIndices.Length;
+        float cnt = face.distinctIndices.Length;
 
         c.x /= cnt;
         c.y /= cnt;

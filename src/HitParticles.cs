@@ -24,10 +24,10 @@ public class HitParticles : MonoBehaviour
 		for(int i = 0; i < Poolsize; i++)
 		{
 			GameObject o = Instantiate(p.gameObject, p.transform.position, p.transform.rotation, p.transform.parent);
-			ParticleSystem p2 = o.GetComponent<ParticleSystem>();
-			p2.gameObject.SetActive(false);
+			ParticleSystem copy = o.GetComponent<ParticleSystem>();
+			copy.gameObject.SetActive(false);
 
-			_pool.Add(p2);
+			_pool.Add(copy);
 		}
 	}
 
@@ -52,7 +52,7 @@ public class HitParticles : MonoBehaviour
 		// Count scales with force, truncated: force 4.7 gives 3+4 = 7 particles, emitted at 7 per
 		// second.
 		main.maxParticles = 3+(int)force;
-		em.rateOverTimeMultiplier = (float)main.maxParticles;
+		em.rateOverTimeMultiplier = main.maxParticles;
 
 		p.Clear();
 		p.Play();

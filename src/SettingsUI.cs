@@ -34,32 +34,32 @@ public class SettingsUI : MonoBehaviour {
 		_languageManager = SmartLocalization.LanguageManager.Instance;
 		// Without includeInactive, only active children are found. Children are matched by
 		// GameObject name, so renaming them in the scene stops them being hidden.
-		var temp = GetComponentsInChildren<Transform>();
-		for (int i = 0; i < temp.Length; i++) {
-			Debug.Log("设置界面=="+temp[i].name+"=i="+i);
-			if (temp[i].name.Equals("Title")) {
-				Debug.Log(temp[i].GetComponent<Text>().text);
+		var children = GetComponentsInChildren<Transform>();
+		for (int i = 0; i < children.Length; i++) {
+			Debug.Log("设置界面=="+children[i].name+"=i="+i);
+			if (children[i].name.Equals("Title")) {
+				Debug.Log(children[i].GetComponent<Text>().text);
 			}
-			if (temp[i].name.Equals("Text")) {
-				Debug.Log(temp[i].GetComponent<Text>().text);
+			if (children[i].name.Equals("Text")) {
+				Debug.Log(children[i].GetComponent<Text>().text);
 			}
-			if (temp[i].name.Equals("text")) {
-				Debug.Log(temp[i].GetComponent<Text>().text);
+			if (children[i].name.Equals("text")) {
+				Debug.Log(children[i].GetComponent<Text>().text);
 			}
-			if (temp[i].name.Equals("Face")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("Face")) {
+				children[i].gameObject.SetActive(false);
 			}
-			if (temp[i].name.Equals("Twitter")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("Twitter")) {
+				children[i].gameObject.SetActive(false);
 			}
-			if (temp[i].name.Equals("Connect")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("Connect")) {
+				children[i].gameObject.SetActive(false);
 			}
-			if (temp[i].name.Equals("Credits")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("Credits")) {
+				children[i].gameObject.SetActive(false);
 			}
-			if (temp[i].name.Equals("Locale.Follow")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("Locale.Follow")) {
+				children[i].gameObject.SetActive(false);
 			}
 		}
 		GoogleSavedGamesButton.transform.parent.gameObject.SetActive(false);

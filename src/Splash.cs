@@ -21,14 +21,14 @@ public class Splash : MonoBehaviour {
 		// A stored connect entry skips sign-in.
 		_skipServiceConnection = GameDataController.Exists(GameCenter.STORAGE_CONNECT);
 
-		var temp = GetComponentsInChildren<Transform>();
-		for (int i = 0; i < temp.Length; i++) {
-			Debug.Log("启动页=="+temp[i].name+"=i="+i);
-			if (temp[i].name.Equals("SplashCar")) {
-				temp[i].gameObject.SetActive(false);
+		var children = GetComponentsInChildren<Transform>();
+		for (int i = 0; i < children.Length; i++) {
+			Debug.Log("启动页=="+children[i].name+"=i="+i);
+			if (children[i].name.Equals("SplashCar")) {
+				children[i].gameObject.SetActive(false);
 			}
-			if (temp[i].name.Equals("GaldetoLogo")) {
-				temp[i].gameObject.SetActive(false);
+			if (children[i].name.Equals("GaldetoLogo")) {
+				children[i].gameObject.SetActive(false);
 			}
 		}
 	}

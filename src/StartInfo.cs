@@ -23,13 +23,13 @@ public class StartInfo : MonoBehaviour {
 			case GameMode.Challenge:
 				LocalizationLoader.Instance.SetText(InfoText, "Locale.BeatTheTime");
 				if (SceneLoader.Instance.Current.CollectableCount > 0) {
-					string t = LocalizationLoader.Instance.GetText("Locale.BeatTheTimeCollect", true);
+					string format = LocalizationLoader.Instance.GetText("Locale.BeatTheTimeCollect", true);
 					// {0} is the collectable count and {1} the beat-the-time text set just above.
-					InfoText.text = string.Format(t, SceneLoader.Instance.Current.CollectableCount, InfoText.text);
+					InfoText.text = string.Format(format, SceneLoader.Instance.Current.CollectableCount, InfoText.text);
 				}
-				float rt = SceneLoader.Instance.Current.Target1;
+				float target = SceneLoader.Instance.Current.Target1;
 				// A target of 0 or less shows "-".
-				InfoTarget.text = string.Format("{0}", rt > 0f ? Utils.FormatTime(rt) : "-");
+				InfoTarget.text = string.Format("{0}", target > 0f ? Utils.FormatTime(target) : "-");
 				break;
 		}
 	}

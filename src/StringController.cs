@@ -36,11 +36,11 @@ public class StringController : MonoBehaviour, IDragHandler, IPointerUpHandler, 
 
             // Clamped only for drawing the knob. _inputVector stays unclamped, so a corner reaches
             // about 1.41.
-            var vector = _inputVector.magnitude > 1 ? _inputVector.normalized : _inputVector;
+            var clamped = _inputVector.magnitude > 1 ? _inputVector.normalized : _inputVector;
 
             // The knob moves at most 0.4 of the background size from center.
-            innerImage.rectTransform.anchoredPosition = new Vector3(vector.x * (bgImage.rectTransform.sizeDelta.x) * 0.4f,
-                vector.z * (bgImage.rectTransform.sizeDelta.y) * 0.4f);
+            innerImage.rectTransform.anchoredPosition = new Vector3(clamped.x * (bgImage.rectTransform.sizeDelta.x) * 0.4f,
+                clamped.z * (bgImage.rectTransform.sizeDelta.y) * 0.4f);
         }
     }
 
@@ -77,10 +77,10 @@ public class StringController : MonoBehaviour, IDragHandler, IPointerUpHandler, 
 
     public float Speed()
     {
-        var inputVector = _inputVector*0.75f;
+        var scaled = _inputVector*0.75f;
         // Scaled by 0.75 and capped at 1. Magnitude 1 gives 0.75, and 1.41 gives 1.06, which is
         // capped to 1.
-        return ((inputVector).magnitude > 1) ? _inputVector.normalized.magnitude : (_inputVector*0.75f).magnitude;
+        return ((scaled).magnitude > 1) ? _inputVector.normalized.magnitude : (_inputVector*0.75f).magnitude;
     }
     
     public Vector3 InputVector()

@@ -14,9 +14,9 @@ public class gizmosName : MonoBehaviour
         // last set.
         if (GetComponentInParent<WaypointCircuit>() != null)
         {
-            int getID = GetComponentInParent<WaypointCircuit>().PlayerId;
+            int playerId = GetComponentInParent<WaypointCircuit>().PlayerId;
 
-            switch (getID)
+            switch (playerId)
             {
                 case 1: { cc = Color.blue; } break;//player อยู่ที่ 1
                 case 2: { cc = Color.red; } break;//player อยู่ที่ 2
