@@ -20,7 +20,7 @@ public class CrossPromoFullScreen : MonoBehaviour {
         _img.enabled = false;
         // A missing "PromoRun" key becomes -2 for first launch. A saved -1 means launched before
         // with no promo shown. Any other value is the priority last shown.
-        _firstLaunch = GameDataController.Exists("PromoRun") == false ? -2 : GameDataController.Load<int>("PromoRun");
+        _promoRun = GameDataController.Exists("PromoRun") == false ? -2 : GameDataController.Load<int>("PromoRun");
         Instance = this;
     }
 
@@ -32,14 +32,14 @@ public class CrossPromoFullScreen : MonoBehaviour {
         _img.enabled = true;
     }
 
-    private int _firstLaunch;
+    private int _promoRun;
     
     private CrossPromo.PromoDetails _details;
 
     public void ShowPromo(List<CrossPromo.PromoDetails> promos)
     {
 		// The very first launch only records -1 and shows nothing.
-		if (_firstLaunch == -2)
+		if (_promoRun == -2)
 		{
 			GameDataController.Save (-1, "PromoRun");
 			return;
@@ -48,7 +48,7 @@ public class CrossPromoFullScreen : MonoBehaviour {
         if (DeviceSettings.RunningOnTV == true) return;
 
         // Only promos ranked above the last shown priority qualify. A stored -1 counts as 0.
-        int priority = _firstLaunch == -1 ? 0 : _firstLaunch;
+        int priority = _promoRun == -1 ? 0 : _promoRun;
 
         int priorityIndex = 0;
 

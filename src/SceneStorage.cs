@@ -14,7 +14,7 @@ public class SceneStorage
     /// <summary>
     /// Records a finished time; the best is kept, so a slower time never replaces a faster one.
     /// </summary>
-    public float BestTime50
+    public float BestTime
     {
         set
         {
@@ -46,7 +46,7 @@ public class SceneStorage
         object value;
         if (data.TryGetValue("BestTime", out value))
         {
-            BestTime50 = Convert.ToSingle(value);
+            BestTime = Convert.ToSingle(value);
         }
         NoHit |= data.TryGetValue("NoHit", out value) && Convert.ToBoolean(value);
         DevBeaten |= data.TryGetValue("DevBeaten", out value) && Convert.ToBoolean(value);

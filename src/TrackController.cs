@@ -187,7 +187,7 @@ public class TrackController : MonoBehaviour
             BestTime = LapTime;
             if (SceneLoader.Instance.Current != null && SceneLoader.Instance.Current.Storage != null)
             {
-                SceneLoader.Instance.Current.Storage.BestTime50 = BestTime;
+                SceneLoader.Instance.Current.Storage.BestTime = BestTime;
                 if (FindObjectOfType<Ghost>() != null)
                 {
                     FindObjectOfType<Ghost>().NewRecord();

@@ -10,7 +10,7 @@ public class ProgressTests
     /// <summary>Stored best times, as an earlier session left them; the next launch reads them.</summary>
     internal static void Seed(Play p, params (string Scene, float Best)[] bests)
     {
-        foreach (var b in bests) SceneLoader.Instance.SaveSceneStorage(b.Scene, new SceneStorage { BestTime50 = b.Best });
+        foreach (var b in bests) SceneLoader.Instance.SaveSceneStorage(b.Scene, new SceneStorage { BestTime = b.Best });
         p.Relaunch();
     }
 

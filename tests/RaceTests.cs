@@ -17,7 +17,7 @@ public class RaceTests
         int done = chapter == 1 ? n - 1 : 3;
         if (done > 0)
         {
-            for (int i = 1; i <= done; i++) SceneLoader.Instance.SaveSceneStorage("Track0" + i, new SceneStorage { BestTime50 = 4f });
+            for (int i = 1; i <= done; i++) SceneLoader.Instance.SaveSceneStorage("Track0" + i, new SceneStorage { BestTime = 4f });
             p.Relaunch();
         }
         p.Do("press ClosePromo", "press Play", "wait 0.3", "press Chapter" + chapter, "wait 0.3", "press Track " + n);
@@ -159,8 +159,8 @@ public class RaceTests
 
         // With chapter 1 down to 5 stars, the gate after this track is closed: Next goes back to the track list.
         Until(p, () => Track.RaceOver);
-        SceneLoader.Instance.SaveSceneStorage("Track01", new SceneStorage { BestTime50 = 7f });
-        SceneLoader.Instance.SaveSceneStorage("Track02", new SceneStorage { BestTime50 = 5.9f });
+        SceneLoader.Instance.SaveSceneStorage("Track01", new SceneStorage { BestTime = 7f });
+        SceneLoader.Instance.SaveSceneStorage("Track02", new SceneStorage { BestTime = 5.9f });
         string info = p.Do("wait 2.5", "press Next", "wait 0.5", "show Info", "show TrackPanel1");
         Assert.Contains("InfoText=" + LocalizationLoader.Instance.GetText("Locale.InfoMoreStars", true), info);
         Assert.Contains("TrackPanel1: on", info);
@@ -319,7 +319,7 @@ public class RaceTests
     public void DevGhostChosenAndBeatenMarksTheTrackWithTheGhostSettingOff()
     {
         using var p = new Play();
-        SceneLoader.Instance.SaveSceneStorage("Track01", new SceneStorage { BestTime50 = 4f });
+        SceneLoader.Instance.SaveSceneStorage("Track01", new SceneStorage { BestTime = 4f });
         p.Relaunch();
         p.Do("press ClosePromo", "press Options", "wait 0.3", "press Extra", "wait 0.3", "press Ghost", "press CloseExtra", "wait 0.3", "press Back", "wait 0.3");
         Assert.False(SettingsController.Instance.Ghost);
