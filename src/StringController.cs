@@ -80,7 +80,7 @@ public class StringController : MonoBehaviour, IDragHandler, IPointerUpHandler, 
         var scaled = _inputVector*0.75f;
         // Scaled by 0.75 and capped at 1. Magnitude 1 gives 0.75, and 1.41 gives 1.06, which is
         // capped to 1.
-        return ((scaled).magnitude > 1) ? _inputVector.normalized.magnitude : (_inputVector*0.75f).magnitude;
+        return (scaled.magnitude > 1) ? _inputVector.normalized.magnitude : scaled.magnitude;
     }
     
     public Vector3 InputVector()
